@@ -116,7 +116,7 @@ namespace IxriNex
                     fieldNames.Add(field.Name);
                 }
             }
-            Marshal.ReleaseComObject(table);
+            if (table != null && Marshal.IsComObject(table)) Marshal.ReleaseComObject(table);
             return success;
         }
 
@@ -192,7 +192,7 @@ namespace IxriNex
             }
             finally
             {
-                Marshal.ReleaseComObject(table);
+                if (table != null && Marshal.IsComObject(table)) Marshal.ReleaseComObject(table);
             }
             return success;
         }
@@ -339,8 +339,8 @@ namespace IxriNex
             {
                 case WorkSpace.WorkSpaceType.File:
                     return TransFieldType_File(FieldTypeStr, FieldLengthStr, out FieldType, out msg);
-                case WorkSpace.WorkSpaceType.SDE:
-                case WorkSpace.WorkSpaceType.GDB:
+                case WorkSpace.WorkSpaceType.Mdb:
+                case WorkSpace.WorkSpaceType.Gdb:
                     return TransFieldType_Gdb(FieldTypeStr, FieldLengthStr, out FieldType, out msg);
                 default:
                     FieldType = esriFieldType.esriFieldTypeSmallInteger;
@@ -586,8 +586,8 @@ namespace IxriNex
                             default: FieldLength = -1; break;
                         }
                         break;
-                    case WorkSpace.WorkSpaceType.SDE:
-                    case WorkSpace.WorkSpaceType.GDB:
+                    case WorkSpace.WorkSpaceType.Mdb:
+                    case WorkSpace.WorkSpaceType.Gdb:
                         switch (FieldType)
                         {
                             // Text in a geodatabase has only a lower bound of 1; the numeric types
@@ -668,8 +668,8 @@ namespace IxriNex
                             msg = "该【字段类型】无需【小数位数】";
                             return true;
                         }
-                    case WorkSpace.WorkSpaceType.SDE:
-                    case WorkSpace.WorkSpaceType.GDB:
+                    case WorkSpace.WorkSpaceType.Mdb:
+                    case WorkSpace.WorkSpaceType.Gdb:
                         // Geodatabase fields always get 0 decimals whatever the sheet says.
                         fieldDigit = 0;
                         msg = "地理数据库中无需规定【小数位数】";

@@ -179,7 +179,7 @@ namespace IxriNex
                 // used exactly as typed.
                 switch (type1)
                 {
-                    case WorkSpace.WorkSpaceType.ShapeFile:
+                    case WorkSpace.WorkSpaceType.File:
                         switch (type)
                         {
                             case TableAndFeatureClass.DataType.Table:

@@ -63,7 +63,7 @@ namespace IxriNex
                     {
                         return dataset1;
                     }
-                    Marshal.ReleaseComObject(dataset1);
+                    if (dataset1 != null && Marshal.IsComObject(dataset1)) Marshal.ReleaseComObject(dataset1);
                 }
                 return null;
             }

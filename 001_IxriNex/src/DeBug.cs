@@ -60,8 +60,8 @@ namespace IxriNex
                     IGeometry Cut = topologicalOperator.ConvexHull();
                     ITopologicalOperator cutTopologicalOperator = Cut as ITopologicalOperator;
                     resultGeometry = cutTopologicalOperator.Buffer(radius);
-                    Marshal.ReleaseComObject(cutTopologicalOperator);
-                    Marshal.ReleaseComObject(Cut);
+                    if (cutTopologicalOperator != null && Marshal.IsComObject(cutTopologicalOperator)) Marshal.ReleaseComObject(cutTopologicalOperator);
+                    if (Cut != null && Marshal.IsComObject(Cut)) Marshal.ReleaseComObject(Cut);
                 }
                
             }
@@ -123,8 +123,8 @@ namespace IxriNex
                     IGeometry Cut = topologicalOperator.ConvexHull();
                     ITopologicalOperator lTopologicalOperator = Cut as ITopologicalOperator;
                     resultGeometry = lTopologicalOperator.Buffer(radius);
-                    Marshal.ReleaseComObject(lTopologicalOperator);
-                    Marshal.ReleaseComObject(Cut);
+                    if (lTopologicalOperator != null && Marshal.IsComObject(lTopologicalOperator)) Marshal.ReleaseComObject(lTopologicalOperator);
+                    if (Cut != null && Marshal.IsComObject(Cut)) Marshal.ReleaseComObject(Cut);
                 }
 
             } 

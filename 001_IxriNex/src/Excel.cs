@@ -111,7 +111,7 @@ namespace IxriNex
                 {
                     System.IO.File.Delete(savePath);
                 }
-                DataSet multidataset = new DataSet();
+                System.Data.DataSet multidataset = new System.Data.DataSet();
                 // The list is converted to a DataTable whose TableName becomes the sheet name;
                 // MiniExcel writes one sheet per table in the DataSet.
                 var dataTable = List.ToDataTable(multidto);

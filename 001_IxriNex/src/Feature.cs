@@ -188,14 +188,14 @@ namespace IxriNex
             // The workspace type is returned alongside the class so load-only mode can be switched
             // on and later off for the same kind of workspace.
             IFeatureClass targetFC = FeatureClass.GetFeatureClassByPath(toFcPath, out WorkSpace.WorkSpaceType type);
-            DeBug.LoadOnlyMode(targetFC, type);
+            DeBug.LoadOnlyMode(targetFC, type, true);
 
             // The target is cleared only when delete is true; on failure the method returns before
             // any source is opened, releasing only the target.
             if (delete && !DeleteFeatures(targetFC, out msg, runText))
             {
                 msg = "复制要素记录失败：" + msg;
-                Marshal.ReleaseComObject(targetFC);
+                if (targetFC != null && Marshal.IsComObject(targetFC)) Marshal.ReleaseComObject(targetFC);
                 return false;
             }
 
@@ -219,10 +219,10 @@ namespace IxriNex
                 {
                     outMsg.Add(name + "：" + editMsg);
                 }
-                Marshal.ReleaseComObject(sourceFC);
+                if (sourceFC != null && Marshal.IsComObject(sourceFC)) Marshal.ReleaseComObject(sourceFC);
             }
             DeBug.LoadOnlyMode(targetFC, type, false);
-            Marshal.ReleaseComObject(targetFC);
+            if (targetFC != null && Marshal.IsComObject(targetFC)) Marshal.ReleaseComObject(targetFC);
             // Messages from all sources are joined with CRLF; success means no source reported an
             // error, and msg is empty in that case.
             msg = string.Join("\r\n", outMsg);
@@ -257,12 +257,12 @@ namespace IxriNex
             }
 
             IFeatureClass targetFC = FeatureClass.GetFeatureClassByPath(toFcPath, out WorkSpace.WorkSpaceType type);
-            DeBug.LoadOnlyMode(targetFC, type);
+            DeBug.LoadOnlyMode(targetFC, type, true);
 
             if (delete && !DeleteFeatures(targetFC, out msg, runText))
             {
                 msg = "复制要素记录失败：" + msg;
-                Marshal.ReleaseComObject(targetFC);
+                if (targetFC != null && Marshal.IsComObject(targetFC)) Marshal.ReleaseComObject(targetFC);
                 return false;
             }
 
@@ -284,10 +284,10 @@ namespace IxriNex
                 {
                     outMsg.Add(name + "：" + editMsg);
                 }
-                Marshal.ReleaseComObject(sourceFC);
+                if (sourceFC != null && Marshal.IsComObject(sourceFC)) Marshal.ReleaseComObject(sourceFC);
             }
             DeBug.LoadOnlyMode(targetFC, type, false);
-            Marshal.ReleaseComObject(targetFC);
+            if (targetFC != null && Marshal.IsComObject(targetFC)) Marshal.ReleaseComObject(targetFC);
             msg = string.Join("\r\n", outMsg);
             return outMsg.Count == 0;
         }
@@ -413,7 +413,7 @@ namespace IxriNex
 
                     cur.InsertFeature(targetFeatureBuffer);
                 }
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(cur);
+                if (cur != null && System.Runtime.InteropServices.Marshal.IsComObject(cur)) System.Runtime.InteropServices.Marshal.ReleaseComObject(cur);
                 msg = "导入记录完成！";
                 return true;
 
@@ -486,7 +486,7 @@ namespace IxriNex
 
                     cur.InsertFeature(targetFeatureBuffer);
                 }
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(cur);
+                if (cur != null && System.Runtime.InteropServices.Marshal.IsComObject(cur)) System.Runtime.InteropServices.Marshal.ReleaseComObject(cur);
                 msg = "导入记录完成！";
                 return true;
 

@@ -60,7 +60,7 @@ namespace IxriNex
                             break;
                         }
                     }
-                    Marshal.ReleaseComObject(pDataset);
+                    if (pDataset != null && Marshal.IsComObject(pDataset)) Marshal.ReleaseComObject(pDataset);
                 }
                 #endregion
 
@@ -106,7 +106,7 @@ namespace IxriNex
                             break;
                         }
                     }
-                    Marshal.ReleaseComObject(pDataset);
+                    if (pDataset != null && Marshal.IsComObject(pDataset)) Marshal.ReleaseComObject(pDataset);
                 }
                 #endregion
 
@@ -139,7 +139,7 @@ namespace IxriNex
                 IFeatureClass pfeatureClass = GetFeatureClassByPath(path);
                 if (pfeatureClass != null)
                 {
-                    Marshal.ReleaseComObject(pfeatureClass);
+                    if (pfeatureClass != null && Marshal.IsComObject(pfeatureClass)) Marshal.ReleaseComObject(pfeatureClass);
                 }
                 else
                 {
@@ -177,7 +177,7 @@ namespace IxriNex
                         // all paths are summed into one int, so a class counted twice is added
                         // twice.
                         count += pfeatureClass.FeatureCount(spatialFilter);
-                        Marshal.ReleaseComObject(pfeatureClass);
+                        if (pfeatureClass != null && Marshal.IsComObject(pfeatureClass)) Marshal.ReleaseComObject(pfeatureClass);
                     }
                     else
                     {
@@ -230,7 +230,7 @@ namespace IxriNex
                 if (pfeatureClass != null)
                 {
                     esriGeometryType esriGeometryType = pfeatureClass.ShapeType;
-                    Marshal.ReleaseComObject(pfeatureClass);
+                    if (pfeatureClass != null && Marshal.IsComObject(pfeatureClass)) Marshal.ReleaseComObject(pfeatureClass);
                     result.Add(esriGeometryType);
                 }
             }
@@ -299,7 +299,7 @@ namespace IxriNex
                     {
                         featureClass = featureDataset.CreateFeatureClass(featureclassname, fields, null, null, featureType, "Shape", "");
                     }
-                    Marshal.ReleaseComObject(featureDataset);
+                    if (featureDataset != null && Marshal.IsComObject(featureDataset)) Marshal.ReleaseComObject(featureDataset);
                 }
                 else
                 {
@@ -314,7 +314,7 @@ namespace IxriNex
                 }
                 // The workspace is released even when featureClass is null, but not on the early
                 // returns above or when an exception is thrown.
-                Marshal.ReleaseComObject(pFeatureWorkspace);
+                if (pFeatureWorkspace != null && Marshal.IsComObject(pFeatureWorkspace)) Marshal.ReleaseComObject(pFeatureWorkspace);
                 #endregion
                 if (featureClass != null)
                 {
@@ -350,7 +350,7 @@ namespace IxriNex
                 // The template's shape field name is passed on, so the copy keeps that name
                 // instead of "Shape".
                 IFeatureClass fc = CreatEmptyFeatureClass(toFcPath, sourceFc, sourceFc.ShapeFieldName, out msg, featureType);
-                Marshal.ReleaseComObject(sourceFc);
+                if (sourceFc != null && Marshal.IsComObject(sourceFc)) Marshal.ReleaseComObject(sourceFc);
                 return fc;
             }
             catch (Exception ex)
@@ -428,7 +428,7 @@ namespace IxriNex
                     {
                         featureClass = featureDataset.CreateFeatureClass(featureclassname, fields, null, null, featureType, shapeFieldName, "");
                     }
-                    Marshal.ReleaseComObject(featureDataset);
+                    if (featureDataset != null && Marshal.IsComObject(featureDataset)) Marshal.ReleaseComObject(featureDataset);
                 }
                 else
                 {
@@ -445,7 +445,7 @@ namespace IxriNex
 
                 IGeoDataset geoDataset = featureClass as IGeoDataset;
 
-                Marshal.ReleaseComObject(pFeatureWorkspace);
+                if (pFeatureWorkspace != null && Marshal.IsComObject(pFeatureWorkspace)) Marshal.ReleaseComObject(pFeatureWorkspace);
                 #endregion
 
                 if (featureClass != null)

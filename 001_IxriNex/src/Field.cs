@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
-using IxriNex.WorkSpace;
+using static IxriNex.WorkSpace;
 
 namespace IxriNex
 {
@@ -57,7 +57,7 @@ namespace IxriNex
             // and not the table.
             IField field = table.Fields.Field[fieldIndex];
 
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(table);
+            if (table != null && System.Runtime.InteropServices.Marshal.IsComObject(table)) System.Runtime.InteropServices.Marshal.ReleaseComObject(table);
 
             return field;
         }
@@ -177,7 +177,7 @@ namespace IxriNex
                     }
                 }
 
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(table);
+                if (table != null && System.Runtime.InteropServices.Marshal.IsComObject(table)) System.Runtime.InteropServices.Marshal.ReleaseComObject(table);
 
                 allNames.Add(names);
             }
@@ -221,7 +221,7 @@ namespace IxriNex
                 // COM reference is left behind.
                 if (index == -1)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(sourcetable);
+                    if (sourcetable != null && System.Runtime.InteropServices.Marshal.IsComObject(sourcetable)) System.Runtime.InteropServices.Marshal.ReleaseComObject(sourcetable);
                     esriFieldType = esriFieldType.esriFieldTypeOID;
                     msg = "获取字段类型失败：存在属性表中找不到该字段";
                     return false;
@@ -230,7 +230,7 @@ namespace IxriNex
                 IField datafield = sourcetable.Fields.Field[index];
 
                 fieldList.Add(datafield.Type);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(sourcetable);
+                if (sourcetable != null && System.Runtime.InteropServices.Marshal.IsComObject(sourcetable)) System.Runtime.InteropServices.Marshal.ReleaseComObject(sourcetable);
             }
             // The field types are boxed to object so they fit the List helper's signature.
             List<object> list = fieldList.Cast<object>().ToList();
@@ -296,7 +296,7 @@ namespace IxriNex
         {
             IFeatureClass featureClass = FeatureClass.GetFeatureClassByPath(dataPath);
             string shapeName = featureClass.ShapeFieldName;
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(featureClass);
+            if (featureClass != null && System.Runtime.InteropServices.Marshal.IsComObject(featureClass)) System.Runtime.InteropServices.Marshal.ReleaseComObject(featureClass);
             return shapeName;
         }
 
@@ -309,7 +309,7 @@ namespace IxriNex
         {
             IFeatureClass featureClass = FeatureClass.GetFeatureClassByPath(dataPath);
             string shapeArea = featureClass.AreaField.Name;
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(featureClass);
+            if (featureClass != null && System.Runtime.InteropServices.Marshal.IsComObject(featureClass)) System.Runtime.InteropServices.Marshal.ReleaseComObject(featureClass);
             return shapeArea;
         }
 
@@ -478,7 +478,7 @@ namespace IxriNex
                 // catch returns -1.
                 if (table != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(table);
+                    if (table != null && System.Runtime.InteropServices.Marshal.IsComObject(table)) System.Runtime.InteropServices.Marshal.ReleaseComObject(table);
                 }
             }
         }
@@ -523,7 +523,7 @@ namespace IxriNex
             {
                 if (table != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(table);
+                    if (table != null && System.Runtime.InteropServices.Marshal.IsComObject(table)) System.Runtime.InteropServices.Marshal.ReleaseComObject(table);
                 }
             }
         }

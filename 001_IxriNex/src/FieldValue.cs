@@ -67,8 +67,8 @@ namespace IxriNex
                     }
                     // The cursor and table are released every pass so each table's COM objects are
                     // freed before the next path is opened.
-                    Marshal.ReleaseComObject(pCursor);
-                    Marshal.ReleaseComObject(pTable);
+                    if (pCursor != null && Marshal.IsComObject(pCursor)) Marshal.ReleaseComObject(pCursor);
+                    if (pTable != null && Marshal.IsComObject(pTable)) Marshal.ReleaseComObject(pTable);
                 }
                 return uniques;
 
@@ -334,7 +334,7 @@ namespace IxriNex
             if (pAtrTable == null) { value = "#找不到属性表"; return false; }
             int index = pAtrTable.FindField(fieldName);
             // The table is released on this early exit because no cursor exists yet.
-            if (index == -1) { value = "#未找到字段"; Marshal.ReleaseComObject(pAtrTable); return false; }
+            if (index == -1) { value = "#未找到字段"; if (pAtrTable != null && Marshal.IsComObject(pAtrTable)) Marshal.ReleaseComObject(pAtrTable); return false; }
             bool correct = false;
             value = null;
             IQueryFilter pQueryFilter = new QueryFilterClass();
@@ -376,9 +376,9 @@ namespace IxriNex
             if (value == null) { value = "#找不到符合条件的数据记录"; }
             // pRow is non-null only when the loop broke on a match; after exhausting the cursor it
             // is already null.
-            if (pRow != null) { Marshal.ReleaseComObject(pRow); }
-            Marshal.ReleaseComObject(pCursor);
-            Marshal.ReleaseComObject(pAtrTable);
+            if (pRow != null && Marshal.IsComObject(pRow)) { Marshal.ReleaseComObject(pRow); }
+            if (pCursor != null && Marshal.IsComObject(pCursor)) Marshal.ReleaseComObject(pCursor);
+            if (pAtrTable != null && Marshal.IsComObject(pAtrTable)) Marshal.ReleaseComObject(pAtrTable);
             return correct;
         }
 
@@ -461,8 +461,8 @@ namespace IxriNex
                 pDataStatistics.Cursor = pCursor;
                 // Sums add across all listed tables: 10.5 in one and 4 in another give 14.5.
                 sumCount += pDataStatistics.Statistics.Sum;
-                Marshal.ReleaseComObject(pCursor);
-                Marshal.ReleaseComObject(pTable);
+                if (pCursor != null && Marshal.IsComObject(pCursor)) Marshal.ReleaseComObject(pCursor);
+                if (pTable != null && Marshal.IsComObject(pTable)) Marshal.ReleaseComObject(pTable);
             }       
             // A whereClause matching no rows adds the statistics' own sum for an empty set to the
             // total.

@@ -46,7 +46,7 @@ namespace IxriNex
                     }
                     // Non-matching datasets are released at once so COM references do not build up
                     // while scanning a large workspace.
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(pDataset);
+                    if (pDataset != null && System.Runtime.InteropServices.Marshal.IsComObject(pDataset)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pDataset);
                 }
                 return null;
             }
@@ -94,7 +94,7 @@ namespace IxriNex
                             return pRasterDataset.CreateDefaultRaster();
                         }
                     }
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(pDataset);
+                    if (pDataset != null && System.Runtime.InteropServices.Marshal.IsComObject(pDataset)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pDataset);
                 }
                 return null;
             }
@@ -129,7 +129,7 @@ namespace IxriNex
                 IRaster pRaster = GetRasterByPath(path);
                 if (pRaster != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(pRaster);
+                    if (pRaster != null && System.Runtime.InteropServices.Marshal.IsComObject(pRaster)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pRaster);
                 }
                 else
                 {

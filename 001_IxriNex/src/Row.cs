@@ -117,7 +117,7 @@ namespace IxriNex
                 if (!DeleteRows(toTable, out msg, runText))
                 {
                     msg = "复制记录失败：" + msg;
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(toTable);
+                    if (toTable != null && System.Runtime.InteropServices.Marshal.IsComObject(toTable)) System.Runtime.InteropServices.Marshal.ReleaseComObject(toTable);
                     return false;
                 }
             }
@@ -139,9 +139,9 @@ namespace IxriNex
                     msgList.Add(sourceName + "：" + endEditMsg);
                 }
                 //end edit
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(fromTable);
+                if (fromTable != null && System.Runtime.InteropServices.Marshal.IsComObject(fromTable)) System.Runtime.InteropServices.Marshal.ReleaseComObject(fromTable);
             }
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(toTable);
+            if (toTable != null && System.Runtime.InteropServices.Marshal.IsComObject(toTable)) System.Runtime.InteropServices.Marshal.ReleaseComObject(toTable);
             msg = string.Join("\r\n", msgList);
             // Returns true only when no source reported an error; msg then holds the empty string.
             return msgList.Count == 0;
@@ -238,7 +238,7 @@ namespace IxriNex
                     }
                     targetCursor.InsertRow(pRowBuffer);
                 }
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(targetCursor);
+                if (targetCursor != null && System.Runtime.InteropServices.Marshal.IsComObject(targetCursor)) System.Runtime.InteropServices.Marshal.ReleaseComObject(targetCursor);
                 msg = "导入记录完成！";
                 return true;
             }

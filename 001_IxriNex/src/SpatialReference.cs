@@ -74,8 +74,8 @@ namespace IxriNex
                 IDataset pDataset = DataSet.GetDataSetByPath(path);
                 var pspatial = GetSpatialReference(pDataset);
                 list.Add(pspatial);
-                // If a path does not resolve, pDataset is null and ReleaseComObject throws here.
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(pDataset);
+                // If a path does not resolve, pDataset is null and its entry in the list is null.
+                if (pDataset != null && System.Runtime.InteropServices.Marshal.IsComObject(pDataset)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pDataset);
             }
             return list;
         }

@@ -37,7 +37,7 @@ namespace IxriNex
                             return pDataset as ITable;
                         }
                     }
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(pDataset);
+                    if (pDataset != null && System.Runtime.InteropServices.Marshal.IsComObject(pDataset)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pDataset);
                 }
                 return null;
             }
@@ -68,7 +68,7 @@ namespace IxriNex
                             return pDataset as ITable;
                         }
                     }
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(pDataset);
+                    if (pDataset != null && System.Runtime.InteropServices.Marshal.IsComObject(pDataset)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pDataset);
                 }
                 return null;
             }
@@ -92,11 +92,10 @@ namespace IxriNex
             {
                 ITable pTable = GetTableByPath(path);
                 bool isExist = pTable != null;
-                // ReleaseComObject throws on null, so the empty catch lets a missing table reach
-                // the isExist check.
+                // A missing table is null and is not released, so it reaches the isExist check.
                 try
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(pTable);
+                    if (pTable != null && System.Runtime.InteropServices.Marshal.IsComObject(pTable)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pTable);
                 }
                 catch
                 {
@@ -153,7 +152,7 @@ namespace IxriNex
                     return null;
                 }
                 ITable pTable = workspace.CreateTable(tableName, new FieldsClass(), null, null, "");
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(workspace);
+                if (workspace != null && System.Runtime.InteropServices.Marshal.IsComObject(workspace)) System.Runtime.InteropServices.Marshal.ReleaseComObject(workspace);
                 if (pTable != null)
                 {
                     msg = "创建表成功";
@@ -192,7 +191,7 @@ namespace IxriNex
                 // The template's field collection is passed as it is, so the new table has the
                 // same field definitions.
                 ITable toTable = CreatEmptyTable(toTablePath, fromTable.Fields, out msg);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(fromTable);
+                if (fromTable != null && System.Runtime.InteropServices.Marshal.IsComObject(fromTable)) System.Runtime.InteropServices.Marshal.ReleaseComObject(fromTable);
                 return toTable;
             }
             catch (Exception ex)
@@ -228,7 +227,7 @@ namespace IxriNex
                     return null;
                 }
                 ITable pTable = workspace.CreateTable(tableName, fields, null, null, "");
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(workspace);
+                if (workspace != null && System.Runtime.InteropServices.Marshal.IsComObject(workspace)) System.Runtime.InteropServices.Marshal.ReleaseComObject(workspace);
                 if (pTable != null)
                 {
                     msg = "创建表成功";

@@ -24,7 +24,7 @@ namespace IxriNex
                 var featureClass = FeatureClass.GetFeatureClassByPath(path);
                 if (featureClass != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(featureClass);
+                    if (featureClass != null && System.Runtime.InteropServices.Marshal.IsComObject(featureClass)) System.Runtime.InteropServices.Marshal.ReleaseComObject(featureClass);
                 }
                 else
                 {
@@ -33,7 +33,7 @@ namespace IxriNex
                     {
                         return false;
                     }
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(table);
+                    if (table != null && System.Runtime.InteropServices.Marshal.IsComObject(table)) System.Runtime.InteropServices.Marshal.ReleaseComObject(table);
                 }
             }
             return true;

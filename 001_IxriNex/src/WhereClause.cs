@@ -69,8 +69,8 @@ namespace IxriNex
                         whereclauseList.Add(clause);
                     }
                 }
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(pCursor);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(inputTable);
+                if (pCursor != null && System.Runtime.InteropServices.Marshal.IsComObject(pCursor)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pCursor);
+                if (inputTable != null && System.Runtime.InteropServices.Marshal.IsComObject(inputTable)) System.Runtime.InteropServices.Marshal.ReleaseComObject(inputTable);
             }
             return whereclauseList;
         }
@@ -113,8 +113,8 @@ namespace IxriNex
             IField pField = tableFields.get_Field(fieldIndex);
             esriFieldType pFieldType = pField.Type;
             string whereClause = GetWhereClause(fieldName, value, match, pFieldType);
-            Marshal.ReleaseComObject(pField);
-            Marshal.ReleaseComObject(inputTable);
+            if (pField != null && Marshal.IsComObject(pField)) Marshal.ReleaseComObject(pField);
+            if (inputTable != null && Marshal.IsComObject(inputTable)) Marshal.ReleaseComObject(inputTable);
             return whereClause;
         }
 
@@ -152,8 +152,8 @@ namespace IxriNex
             {
                 whereClause.Add(GetWhereClause(fieldName, value, match, pFieldType));
             }
-            Marshal.ReleaseComObject(pField);
-            Marshal.ReleaseComObject(inputTable);
+            if (pField != null && Marshal.IsComObject(pField)) Marshal.ReleaseComObject(pField);
+            if (inputTable != null && Marshal.IsComObject(inputTable)) Marshal.ReleaseComObject(inputTable);
             return string.Join(match == "<>" ? " AND " : " OR ", whereClause);
         }
 

@@ -202,19 +202,18 @@ namespace IxriNex
                     string extension = Path.GetExtension(workSpacePath).ToLower();
                     if (extension == ".gdb")
                     {
-                        type = Type.GetTypeFromProgID("esriDataSourcesGDB.FileGDBWorkspaceFactory");
+                        type = typeof(ESRI.ArcGIS.DataSourcesGDB.FileGDBWorkspaceFactoryClass);
                     }
                     else if (extension == ".mdb")
                     {
-                        type = Type.GetTypeFromProgID("esriDataSourcesGDB.AccessWorkspaceFactory");
+                        type = typeof(ESRI.ArcGIS.DataSourcesGDB.AccessWorkspaceFactoryClass);
                     }
                     else
                     {
-                        type = Type.GetTypeFromProgID("esriDataSourcesFile.ShapefileWorkspaceFactory");
+                        type = typeof(ESRI.ArcGIS.DataSourcesFile.ShapefileWorkspaceFactoryClass);
                     }
-                    // GetTypeFromProgID gives null when the ProgID is not registered.
-                    // CreateInstance then throws and the method returns null, the same result as
-                    // for a missing or unreadable workspace.
+                    // A missing or unreadable workspace makes OpenFromFile throw, and the method
+                    // returns null.
                     IWorkspaceFactory workspaceFactory = (IWorkspaceFactory)Activator.CreateInstance(type);
                     return workspaceFactory.OpenFromFile(workSpacePath, 0);
                 }
@@ -237,17 +236,17 @@ namespace IxriNex
                 string extension = Path.GetExtension(workSpacePath).ToLower();
                 if (extension == ".gdb")
                 {
-                    tp = Type.GetTypeFromProgID("esriDataSourcesGDB.FileGDBWorkspaceFactory");
+                    tp = typeof(ESRI.ArcGIS.DataSourcesGDB.FileGDBWorkspaceFactoryClass);
                     type = WorkSpaceType.Gdb;
                 }
                 else if (extension == ".mdb")
                 {
-                    tp = Type.GetTypeFromProgID("esriDataSourcesGDB.AccessWorkspaceFactory");
+                    tp = typeof(ESRI.ArcGIS.DataSourcesGDB.AccessWorkspaceFactoryClass);
                     type = WorkSpaceType.Mdb;
                 }
                 else
                 {
-                    tp = Type.GetTypeFromProgID("esriDataSourcesFile.ShapefileWorkspaceFactory");
+                    tp = typeof(ESRI.ArcGIS.DataSourcesFile.ShapefileWorkspaceFactoryClass);
                     type = WorkSpaceType.File;
                 }
                 IWorkspaceFactory workspaceFactory = (IWorkspaceFactory)Activator.CreateInstance(tp);
@@ -306,7 +305,7 @@ namespace IxriNex
             IFeatureWorkspace workspace = WorkSpace.GetFeatureWorkspaceByPath(workSpacePath);
             if (workspace!=null)
             {
-                Marshal.ReleaseComObject(workspace);
+                if (workspace != null && Marshal.IsComObject(workspace)) Marshal.ReleaseComObject(workspace);
                 return true;
             }
             return false;
@@ -328,10 +327,10 @@ namespace IxriNex
 					msg = "工作空间已存在，无需创建";
 					return true;
 				}
-                // The path must contain a backslash; without one, Substring(0, -1) throws and the
+                // The path must contain a separator; without one, Substring(0, -1) throws and the
                 // method returns false. Example: "D:\out\r.gdb" gives folder "D:\out" and name
                 // "r.gdb".
-                int index= workSpacePath.LastIndexOf("\\");
+                int index= workSpacePath.LastIndexOfAny(new[] { '\\', '/' });
                 string directoryPath = workSpacePath.Substring(0, index);
                 string fileName = workSpacePath.Substring(index+1);
                 // The factory creates the workspace inside an existing folder, so the parent
@@ -344,15 +343,15 @@ namespace IxriNex
                 string extension = Path.GetExtension(fileName).ToLower();
                 if (extension == ".gdb")
                 {
-                    type = Type.GetTypeFromProgID("esriDataSourcesGDB.FileGDBWorkspaceFactory");
+                    type = typeof(ESRI.ArcGIS.DataSourcesGDB.FileGDBWorkspaceFactoryClass);
                 }
                 else if(extension == ".mdb")
                 {
-                    type = Type.GetTypeFromProgID("esriDataSourcesGDB.AccessWorkspaceFactory");
+                    type = typeof(ESRI.ArcGIS.DataSourcesGDB.AccessWorkspaceFactoryClass);
                 }
                 else
                 {
-                    type = Type.GetTypeFromProgID("esriDataSourcesFile.ShapefileWorkspaceFactory");
+                    type = typeof(ESRI.ArcGIS.DataSourcesFile.ShapefileWorkspaceFactoryClass);
                 }
 				IWorkspaceFactory workspaceFactory = (IWorkspaceFactory)Activator.CreateInstance(type);
 				IName name = (IName)workspaceFactory.Create(directoryPath, fileName, null, 0);

@@ -151,7 +151,7 @@ namespace BaseGeoDataOnline
             if (!GeoWorkBLL.GetSpatialReference(path, out var spatialReference)) throw new InvalidOperationException("图层需基于 WGS84 或 CGCS2000 坐标系。");
             // The spatial reference is only used to check the coordinate system, so the COM object
             // is released at once.
-            if (spatialReference != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(spatialReference);
+            if (spatialReference != null && System.Runtime.InteropServices.Marshal.IsComObject(spatialReference)) System.Runtime.InteropServices.Marshal.ReleaseComObject(spatialReference);
             if (!ControlHelper.SelectValue("选择名称字段", "字段名称", GeoWorkBLL.GetEditableStringFieldByData(path), out var fieldName, out _)) return;
             _state.IsLoading = true;
             _state.Status = "正在读取记录图层…";
@@ -262,7 +262,7 @@ namespace BaseGeoDataOnline
                 if (!ControlHelper.SelectTableOrFC(DialogChrome.OwnerHandle().ToInt32(), "加载参考图层", out var path, "要素类")) return;
                 if (!GeoWorkBLL.GetSpatialReference(path, out var spatialReference))
                     throw new InvalidOperationException("参考图层需基于 WGS84 或 CGCS2000 坐标系。");
-                if (spatialReference != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(spatialReference);
+                if (spatialReference != null && System.Runtime.InteropServices.Marshal.IsComObject(spatialReference)) System.Runtime.InteropServices.Marshal.ReleaseComObject(spatialReference);
                 _state.IsLoading = true; _state.Status = "正在加载参考数据…";
                 // The combined cost so far is passed in, so this load is accounted against
                 // everything already on the map.

@@ -85,7 +85,7 @@ namespace IxriNex.Geometry
 
             nearestPoint = GetNearestPoint(searchPoint, tfeature.Shape);
             // The feature is released only after its shape has been used for the nearest point.
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(tfeature);
+            if (tfeature != null && System.Runtime.InteropServices.Marshal.IsComObject(tfeature)) System.Runtime.InteropServices.Marshal.ReleaseComObject(tfeature);
 
             return nearestPoint;
         }

@@ -153,11 +153,11 @@ namespace IxriNex.Geometry
             // 将所有点提取像素值，构成 IValue:Count(IValue)
             var values = Point.GetPointsPixelValue(pointCollection, raster);
 
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(pointCollection);
+            if (pointCollection != null && System.Runtime.InteropServices.Marshal.IsComObject(pointCollection)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pointCollection);
 
             // poly is the caller's featureGeo, so the caller must not use that geometry after this
             // call.
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(poly);
+            if (poly != null && System.Runtime.InteropServices.Marshal.IsComObject(poly)) System.Runtime.InteropServices.Marshal.ReleaseComObject(poly);
 
             return values;
         }

@@ -58,7 +58,7 @@ namespace IxriNex.Geometry
                         result[pixelValue] = 1;
                     }
                 }
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(point);
+                if (point != null && System.Runtime.InteropServices.Marshal.IsComObject(point)) System.Runtime.InteropServices.Marshal.ReleaseComObject(point);
             }
             return result;
         }

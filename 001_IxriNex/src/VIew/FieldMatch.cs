@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using Field;
+using static IxriNex.Field;
 
 namespace IxriNex.VIew
 {
@@ -42,7 +42,7 @@ namespace IxriNex.VIew
             int selectindex;
 
             // If the picker reports no choice, the row keeps its current source field.
-            if (!optionSelecter.Control.SelectValue(optionSourceFields, out fromField, out selectindex, true,"选择值",desField))
+            if (!IxriNex.Control.SelectValue(optionSourceFields, out fromField, out selectindex, true,"选择值",desField))
             {
                 return;
             }
@@ -59,7 +59,7 @@ namespace IxriNex.VIew
             if (e.RowIndex > -1 && e.ColumnIndex == 1 && e.Button == MouseButtons.Right)
             {
                 dataGridView.Rows[e.RowIndex].Cells[e.ColumnIndex].Selected = true;
-                this.contextMenuStrip1.Show(Control.MousePosition);
+                this.contextMenuStrip1.Show(MousePosition);
             }
         }
 

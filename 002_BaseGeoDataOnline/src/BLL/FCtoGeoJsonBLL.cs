@@ -69,11 +69,11 @@ namespace BaseGeoDataOnline.BLL
             }
             // The cursor is released before serialization, and the feature class is released only
             // after the file is written. If the conversion throws, neither release runs.
-            Marshal.ReleaseComObject(features);
+            if (features != null && Marshal.IsComObject(features)) Marshal.ReleaseComObject(features);
             // 将FeatureCollection对象转换为JSON字符串
             string json = JsonConvert.SerializeObject(featureCollection);
             File.WriteAllText(PathHelper.geoJsonPath(), json);
-            Marshal.ReleaseComObject(featureClass);
+            if (featureClass != null && Marshal.IsComObject(featureClass)) Marshal.ReleaseComObject(featureClass);
             return json;
         }
         /// <summary>

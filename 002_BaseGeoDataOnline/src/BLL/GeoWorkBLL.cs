@@ -45,7 +45,7 @@ namespace BaseGeoDataOnline.BLL
                 pFeature = pFeatureCursor.NextFeature();
             }
 
-            Marshal.ReleaseComObject(featureClass);
+            if (featureClass != null && Marshal.IsComObject(featureClass)) Marshal.ReleaseComObject(featureClass);
             return dtos;
         }
 
@@ -54,7 +54,7 @@ namespace BaseGeoDataOnline.BLL
             IFeatureClass featureClass = GetFeatureClassByPath(featurepath, out string type);
             sR = (featureClass as IGeoDataset).SpatialReference;
             // Only the feature class is released. The spatial reference handed back stays usable.
-            Marshal.ReleaseComObject(featureClass);
+            if (featureClass != null && Marshal.IsComObject(featureClass)) Marshal.ReleaseComObject(featureClass);
             if (sR == null)
             {
                 return false;
@@ -89,7 +89,7 @@ namespace BaseGeoDataOnline.BLL
                 IField field = fields.get_Field(i);
                 list.Add(field.Name);
             }
-            Marshal.ReleaseComObject(table);
+            if (table != null && Marshal.IsComObject(table)) Marshal.ReleaseComObject(table);
             return list;
         }
 
@@ -113,13 +113,12 @@ namespace BaseGeoDataOnline.BLL
         {
             IFeatureClass featureClass = GetFeatureClassByPath(featurepath, out string type);
             int num = featureClass.FeatureCount(null);
-            Marshal.ReleaseComObject(featureClass);
+            if (featureClass != null && Marshal.IsComObject(featureClass)) Marshal.ReleaseComObject(featureClass);
             return num;
         }
 
         /// <summary>
-        /// A path that does not open gives null. Releasing null throws, and that error is ignored
-        /// here.
+        /// A path that does not open gives null, which is not released.
         /// </summary>
         public static bool CheckIsExistFeatureClass(string path)
         {
@@ -127,7 +126,7 @@ namespace BaseGeoDataOnline.BLL
             bool b = featureClass != null;
             try
             {
-                Marshal.ReleaseComObject(featureClass);
+                if (featureClass != null && Marshal.IsComObject(featureClass)) Marshal.ReleaseComObject(featureClass);
             }
             catch
             {
@@ -427,7 +426,7 @@ namespace BaseGeoDataOnline.BLL
         {
             IFeatureClass featureClass = GetFeatureClassByPath(featurePath, out string type);
             int index = featureClass.FindField(fieldName);
-            Marshal.ReleaseComObject(featureClass);
+            if (featureClass != null && Marshal.IsComObject(featureClass)) Marshal.ReleaseComObject(featureClass);
             return index;
         }
 
@@ -534,12 +533,12 @@ namespace BaseGeoDataOnline.BLL
                 IFeatureClass featureClass = GeoWorkBLL.GetFeatureClassByPath(text);
                 ITable table = GeoWorkBLL.GetTableByPath(text);
                 bool flag = featureClass != null || table != null;
-                // One of the two handles is often null, and releasing it would throw. The error is
-                // swallowed so the existence test still runs.
+                // One of the two handles is often null and is not released, so the existence test
+                // still runs.
                 try
                 {
-                    Marshal.ReleaseComObject(featureClass);
-                    Marshal.ReleaseComObject(table);
+                    if (featureClass != null && Marshal.IsComObject(featureClass)) Marshal.ReleaseComObject(featureClass);
+                    if (table != null && Marshal.IsComObject(table)) Marshal.ReleaseComObject(table);
                 }
                 catch
                 {
@@ -612,14 +611,14 @@ namespace BaseGeoDataOnline.BLL
                 // folder, even if that folder sits inside a geodatabase folder.
                 if (fcExtension == ".dbf")
                 {
-                    workspaceFactoryType = Type.GetTypeFromProgID("esriDataSourcesFile.ShapefileWorkspaceFactory");
+                    workspaceFactoryType = typeof(ESRI.ArcGIS.DataSourcesFile.ShapefileWorkspaceFactoryClass);
                     dataSetName = string.Empty;
                     type = "文件夹";
                     return workpath;
                 }
                 else if (workpathExtension == ".xls")
                 {
-                    workspaceFactoryType = Type.GetTypeFromProgID("esriDataSourcesOleDB.ExcelWorkspaceFactory");
+                    workspaceFactoryType = typeof(ESRI.ArcGIS.DataSourcesOleDB.ExcelWorkspaceFactoryClass);
                     dataSetName = string.Empty;
                     type = "文件夹";
 
@@ -627,41 +626,41 @@ namespace BaseGeoDataOnline.BLL
                 }
                 else if (fcExtension == ".shp")
                 {
-                    workspaceFactoryType = Type.GetTypeFromProgID("esriDataSourcesFile.ShapefileWorkspaceFactory");
+                    workspaceFactoryType = typeof(ESRI.ArcGIS.DataSourcesFile.ShapefileWorkspaceFactoryClass);
                     dataSetName = string.Empty;
                     type = "文件夹";
                     return workpath;
                 }
                 else if (workpathExtension == ".gdb")
                 {
-                    workspaceFactoryType = Type.GetTypeFromProgID("esriDataSourcesGDB.FileGDBWorkspaceFactory");
+                    workspaceFactoryType = typeof(ESRI.ArcGIS.DataSourcesGDB.FileGDBWorkspaceFactoryClass);
                     dataSetName = string.Empty;
                     type = "文件地理数据库";
                     return workpath;
                 }
                 else if (workpathExtension == ".mdb")
                 {
-                    workspaceFactoryType = Type.GetTypeFromProgID("esriDataSourcesGDB.AccessWorkspaceFactory");
+                    workspaceFactoryType = typeof(ESRI.ArcGIS.DataSourcesGDB.AccessWorkspaceFactoryClass);
                     dataSetName = string.Empty;
                     type = "个人地理数据库";
                     return workpath;
                 }
                 else if (uppathExtension == ".gdb")
                 {
-                    workspaceFactoryType = Type.GetTypeFromProgID("esriDataSourcesGDB.FileGDBWorkspaceFactory");
+                    workspaceFactoryType = typeof(ESRI.ArcGIS.DataSourcesGDB.FileGDBWorkspaceFactoryClass);
                     dataSetName = currentpath;
                     type = "文件地理数据库";
                     return uppath;
                 }
                 else if (uppathExtension == ".mdb")
                 {
-                    workspaceFactoryType = Type.GetTypeFromProgID("esriDataSourcesGDB.AccessWorkspaceFactory");
+                    workspaceFactoryType = typeof(ESRI.ArcGIS.DataSourcesGDB.AccessWorkspaceFactoryClass);
                     dataSetName = currentpath;
                     type = "个人地理数据库";
                     return uppath;
                 }
                 // Anything unrecognised falls back to a shapefile folder workspace.
-                workspaceFactoryType = Type.GetTypeFromProgID("esriDataSourcesFile.ShapefileWorkspaceFactory");
+                workspaceFactoryType = typeof(ESRI.ArcGIS.DataSourcesFile.ShapefileWorkspaceFactoryClass);
                 dataSetName = string.Empty;
                 type = "文件夹";
                 return workpath;
@@ -757,17 +756,17 @@ namespace BaseGeoDataOnline.BLL
                             }
                             else
                             {
-                                Marshal.ReleaseComObject(dataset);
+                                if (dataset != null && Marshal.IsComObject(dataset)) Marshal.ReleaseComObject(dataset);
                             }
                         }
                     }
-                    Marshal.ReleaseComObject(enumDataset);
+                    if (enumDataset != null && Marshal.IsComObject(enumDataset)) Marshal.ReleaseComObject(enumDataset);
                 }
                 else
                 {
                     featureClass = featureWorkspace.OpenFeatureClass(fcName);
                 }
-                Marshal.ReleaseComObject(workspace);
+                if (workspace != null && Marshal.IsComObject(workspace)) Marshal.ReleaseComObject(workspace);
                 return featureClass;
             }
             catch
@@ -806,18 +805,18 @@ namespace BaseGeoDataOnline.BLL
                             }
                             else
                             {
-                                Marshal.ReleaseComObject(dataset);
+                                if (dataset != null && Marshal.IsComObject(dataset)) Marshal.ReleaseComObject(dataset);
                             }
                         }
                     }
-                    Marshal.ReleaseComObject(enumDataset);
+                    if (enumDataset != null && Marshal.IsComObject(enumDataset)) Marshal.ReleaseComObject(enumDataset);
                 }
                 else
                 {
                     featureClass = featureWorkspace.OpenFeatureClass(fcName);
                 }
 
-                Marshal.ReleaseComObject(workspace);
+                if (workspace != null && Marshal.IsComObject(workspace)) Marshal.ReleaseComObject(workspace);
                 return featureClass;
             }
             catch
@@ -861,17 +860,17 @@ namespace BaseGeoDataOnline.BLL
                             }
                             else
                             {
-                                Marshal.ReleaseComObject(dataset);
+                                if (dataset != null && Marshal.IsComObject(dataset)) Marshal.ReleaseComObject(dataset);
                             }
                         }
                     }
-                    Marshal.ReleaseComObject(enumDataset);
+                    if (enumDataset != null && Marshal.IsComObject(enumDataset)) Marshal.ReleaseComObject(enumDataset);
                 }
                 else
                 {
                     featureClass = featureWorkspace.OpenTable(fcName);
                 }
-                Marshal.ReleaseComObject(workspace);
+                if (workspace != null && Marshal.IsComObject(workspace)) Marshal.ReleaseComObject(workspace);
                 return featureClass;
             }
             catch
@@ -910,18 +909,18 @@ namespace BaseGeoDataOnline.BLL
                             }
                             else
                             {
-                                Marshal.ReleaseComObject(dataset);
+                                if (dataset != null && Marshal.IsComObject(dataset)) Marshal.ReleaseComObject(dataset);
                             }
                         }
                     }
-                    Marshal.ReleaseComObject(enumDataset);
+                    if (enumDataset != null && Marshal.IsComObject(enumDataset)) Marshal.ReleaseComObject(enumDataset);
                 }
                 else
                 {
                     featureClass = featureWorkspace.OpenTable(fcName);
                 }
 
-                Marshal.ReleaseComObject(workspace);
+                if (workspace != null && Marshal.IsComObject(workspace)) Marshal.ReleaseComObject(workspace);
                 return featureClass;
             }
             catch
@@ -942,17 +941,17 @@ namespace BaseGeoDataOnline.BLL
                 string extension = Path.GetExtension(workspacepath).ToLower();
                 if (extension == ".gdb")
                 {
-                    factoryType = Type.GetTypeFromProgID("esriDataSourcesGDB.FileGDBWorkspaceFactory");
+                    factoryType = typeof(ESRI.ArcGIS.DataSourcesGDB.FileGDBWorkspaceFactoryClass);
                     type = 1;
                 }
                 else if (extension == ".mdb")
                 {
-                    factoryType = Type.GetTypeFromProgID("esriDataSourcesGDB.AccessWorkspaceFactory");
+                    factoryType = typeof(ESRI.ArcGIS.DataSourcesGDB.AccessWorkspaceFactoryClass);
                     type = 2;
                 }
                 else
                 {
-                    factoryType = Type.GetTypeFromProgID("esriDataSourcesFile.ShapefileWorkspaceFactory");
+                    factoryType = typeof(ESRI.ArcGIS.DataSourcesFile.ShapefileWorkspaceFactoryClass);
                     type = 3;
                 }
                 IWorkspaceFactory workspaceFactory = (IWorkspaceFactory)Activator.CreateInstance(factoryType);

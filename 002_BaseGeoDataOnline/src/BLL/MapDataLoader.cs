@@ -74,7 +74,7 @@ namespace BaseGeoDataOnline.BLL
                 {
                     // Each recycled cursor feature is released right away so COM objects don't
                     // pile up.
-                    try { ids.Add(f.OID); } finally { Marshal.ReleaseComObject(f); }
+                    try { ids.Add(f.OID); } finally { if (f != null && Marshal.IsComObject(f)) Marshal.ReleaseComObject(f); }
                     // Every 500 ids the time limit is checked and the UI thread is yielded, so a
                     // large class neither freezes nor runs unbounded.
                     if (ids.Count % 500 == 0)
@@ -89,9 +89,9 @@ namespace BaseGeoDataOnline.BLL
             }
             finally
             {
-                if (cursor != null) Marshal.ReleaseComObject(cursor);
-                if (filter != null) Marshal.ReleaseComObject(filter);
-                Marshal.ReleaseComObject(fc);
+                if (cursor != null && Marshal.IsComObject(cursor)) Marshal.ReleaseComObject(cursor);
+                if (filter != null && Marshal.IsComObject(filter)) Marshal.ReleaseComObject(filter);
+                if (fc != null && Marshal.IsComObject(fc)) Marshal.ReleaseComObject(fc);
             }
         }
 
@@ -116,7 +116,7 @@ namespace BaseGeoDataOnline.BLL
                     // GetFeature is done inside the try so a feature is released even when Add
                     // throws.
                     try { feature = fc.GetFeature(oid); Add(output, features, feature, field, true, existing, source); }
-                    finally { if (feature != null) Marshal.ReleaseComObject(feature); }
+                    finally { if (feature != null && Marshal.IsComObject(feature)) Marshal.ReleaseComObject(feature); }
                     if (clock.Elapsed.TotalSeconds > 8)
                         throw new InvalidOperationException("本页图形过于复杂，请简化后重试。");
                     // Counts recorded rows, which includes features with empty geometry.
@@ -125,7 +125,7 @@ namespace BaseGeoDataOnline.BLL
                 Finish(output, features, existing);
                 return output;
             }
-            finally { Marshal.ReleaseComObject(fc); }
+            finally { if (fc != null && Marshal.IsComObject(fc)) Marshal.ReleaseComObject(fc); }
         }
 
         private static LabelSource Describe(IFeatureClass fc, bool record, string nameField)
@@ -134,7 +134,7 @@ namespace BaseGeoDataOnline.BLL
             IWorkspace workspace = dataset.Workspace;
             string source;
             try { source = workspace.PathName + "|" + dataset.Name; }
-            finally { Marshal.ReleaseComObject(workspace); }
+            finally { if (workspace != null && Marshal.IsComObject(workspace)) Marshal.ReleaseComObject(workspace); }
             // Only a record layer gets the fixed id "record" and starts enabled; every other load
             // gets a new unique id.
             LabelSource output = new LabelSource { Layer = new LabelLayerDto {
@@ -153,7 +153,7 @@ namespace BaseGeoDataOnline.BLL
                     output.Indices.Add(i); output.Layer.Fields.Add(field.Name);
                     if (output.Layer.SelectedFields.Count == 0 && field.Type == esriFieldType.esriFieldTypeString)
                         output.Layer.SelectedFields.Add(field.Name);
-                } finally { Marshal.ReleaseComObject(field); }
+                } finally { if (field != null && Marshal.IsComObject(field)) Marshal.ReleaseComObject(field); }
             }
             // A requested name field overrides the default first-string-field label; otherwise the
             // first listed field is used.
@@ -200,7 +200,7 @@ namespace BaseGeoDataOnline.BLL
                 while ((feature = cursor.NextFeature()) != null)
                 {
                     try { Add(output, features, feature, nameIndex, record, existing, labelSource); }
-                    finally { Marshal.ReleaseComObject(feature); }
+                    finally { if (feature != null && Marshal.IsComObject(feature)) Marshal.ReleaseComObject(feature); }
                     if (clock.Elapsed.TotalSeconds > 8)
                         throw new InvalidOperationException("几何处理超过 8 秒。请简化复杂几何或缩小加载范围后重试。");
                     if (output.Cost.Features % 25 == 0) await Task.Yield();
@@ -208,7 +208,7 @@ namespace BaseGeoDataOnline.BLL
                 Finish(output, features, existing);
                 return output;
             }
-            finally { if (cursor != null) Marshal.ReleaseComObject(cursor); if (fc != null) Marshal.ReleaseComObject(fc); }
+            finally { if (cursor != null && Marshal.IsComObject(cursor)) Marshal.ReleaseComObject(cursor); if (fc != null && Marshal.IsComObject(fc)) Marshal.ReleaseComObject(fc); }
         }
 
         public static async Task<MapLoadResult> FromSelectionAsync(ISelection selection, int count, MapLoadCost existing)
@@ -234,11 +234,11 @@ namespace BaseGeoDataOnline.BLL
                     IWorkspace workspace = dataset.Workspace;
                     // Features from the same dataset share one label source, keyed by workspace
                     // path and dataset name.
-                    string key; try { key = workspace.PathName + "|" + dataset.Name; } finally { Marshal.ReleaseComObject(workspace); }
+                    string key; try { key = workspace.PathName + "|" + dataset.Name; } finally { if (workspace != null && Marshal.IsComObject(workspace)) Marshal.ReleaseComObject(workspace); }
                     LabelSource source;
                     if (!sources.TryGetValue(key, out source)) { source = Describe(fc, false, null); sources.Add(key, source); output.LabelLayers.Add(source.Layer); }
                     Add(output, features, feature, -1, false, existing, source); }
-                finally { if (fc != null) Marshal.ReleaseComObject(fc); Marshal.ReleaseComObject(feature); }
+                finally { if (fc != null && Marshal.IsComObject(fc)) Marshal.ReleaseComObject(fc); if (feature != null && Marshal.IsComObject(feature)) Marshal.ReleaseComObject(feature); }
                 if (clock.Elapsed.TotalSeconds > 8) throw new InvalidOperationException("几何处理超过 8 秒，请减少选择后重试。");
                 if (output.Cost.Features % 25 == 0) await Task.Yield();
             }
@@ -286,7 +286,7 @@ namespace BaseGeoDataOnline.BLL
                 MapLoadPolicy.Validate(existing.Plus(output.Cost));
                 json.Properties["__labelLayer"] = source.Layer.Id; json.Properties["__fields"] = values; json.Properties["__id"] = feature.OID; features.Features.Add(json);
             }
-            finally { if (geometry != null) Marshal.ReleaseComObject(geometry); }
+            finally { if (geometry != null && Marshal.IsComObject(geometry)) Marshal.ReleaseComObject(geometry); }
         }
         private static void Finish(MapLoadResult output, FeatureCollection features, MapLoadCost existing)
         {

@@ -74,8 +74,8 @@ public static List<FieldAndValueDto> ReadFields(string path, int? id, ShowPoiDto
         }
         return rows;
     }finally{
-        if(feature!=null) System.Runtime.InteropServices.Marshal.ReleaseComObject(feature);
-        System.Runtime.InteropServices.Marshal.ReleaseComObject(fc);
+        if (feature != null && System.Runtime.InteropServices.Marshal.IsComObject(feature)) System.Runtime.InteropServices.Marshal.ReleaseComObject(feature);
+        if (fc != null && System.Runtime.InteropServices.Marshal.IsComObject(fc)) System.Runtime.InteropServices.Marshal.ReleaseComObject(fc);
     }
 }
 
@@ -112,7 +112,7 @@ public static void ValidateFields(string path, List<FieldAndValueDto> rows) {
             int index=fc.FindField(row.字段名称);
             if(index>=0) ConvertValue(row.字段值,fc.Fields.Field[index]);
         }
-    }finally{ System.Runtime.InteropServices.Marshal.ReleaseComObject(fc); }
+    }finally{ if (fc != null && System.Runtime.InteropServices.Marshal.IsComObject(fc)) System.Runtime.InteropServices.Marshal.ReleaseComObject(fc); }
 }
 
 static void Apply(IFeatureClass fc, IFeature feature, List<FieldAndValueDto> rows) {
@@ -131,7 +131,7 @@ public static void UpdateAttributes(string path, int id, List<FieldAndValueDto> 
     var fc=GeoWorkBLL.GetFeatureClassByPath(path);
     IFeature feature=null;
     try{ ExecuteEdit(fc,()=>{ feature=fc.GetFeature(id); Apply(fc,feature,fields); feature.Store(); }); }
-    finally{ if(feature!=null) System.Runtime.InteropServices.Marshal.ReleaseComObject(feature); System.Runtime.InteropServices.Marshal.ReleaseComObject(fc); }
+    finally{ if (feature != null && System.Runtime.InteropServices.Marshal.IsComObject(feature)) System.Runtime.InteropServices.Marshal.ReleaseComObject(feature); if (fc != null && System.Runtime.InteropServices.Marshal.IsComObject(fc)) System.Runtime.InteropServices.Marshal.ReleaseComObject(fc); }
 }
 
 public static int SaveGeometry(string path, int? existingId, string type, string coordinates, List<FieldAndValueDto> fields) {
@@ -149,7 +149,7 @@ public static int SaveGeometry(string path, int? existingId, string type, string
         if(path==Params.featurePath) {
             int nextVertices=geometry is IPointCollection ? ((IPointCollection)geometry).PointCount : 1;
             int oldVertices=0;
-            if(existingId.HasValue) { var old=fc.GetFeature(existingId.Value); var g=old.ShapeCopy; try{ oldVertices=g==null || g.IsEmpty ? 0 : g is IPointCollection ? ((IPointCollection)g).PointCount : 1; } finally { if(g!=null)System.Runtime.InteropServices.Marshal.ReleaseComObject(g); System.Runtime.InteropServices.Marshal.ReleaseComObject(old); }}
+            if(existingId.HasValue) { var old=fc.GetFeature(existingId.Value); var g=old.ShapeCopy; try{ oldVertices=g==null || g.IsEmpty ? 0 : g is IPointCollection ? ((IPointCollection)g).PointCount : 1; } finally { if (g != null && System.Runtime.InteropServices.Marshal.IsComObject(g)) System.Runtime.InteropServices.Marshal.ReleaseComObject(g); if (old != null && System.Runtime.InteropServices.Marshal.IsComObject(old)) System.Runtime.InteropServices.Marshal.ReleaseComObject(old); }}
             int vertexDelta=nextVertices-oldVertices;
             MapLoadPolicy.Validate(Params.DisplayCost.Plus(new MapLoadCost{Features=existingId.HasValue?0:1,Vertices=vertexDelta,ComplexFeatures=existingId.HasValue || type=="point" ? 0 : 1,Bytes=Math.Max(0,vertexDelta)*64}));
         }
@@ -167,9 +167,9 @@ public static int SaveGeometry(string path, int? existingId, string type, string
         });
         return savedId;
     }finally{
-        if(geometry!=null) System.Runtime.InteropServices.Marshal.ReleaseComObject(geometry);
-        if(feature!=null) System.Runtime.InteropServices.Marshal.ReleaseComObject(feature);
-        System.Runtime.InteropServices.Marshal.ReleaseComObject(fc);
+        if (geometry != null && System.Runtime.InteropServices.Marshal.IsComObject(geometry)) System.Runtime.InteropServices.Marshal.ReleaseComObject(geometry);
+        if (feature != null && System.Runtime.InteropServices.Marshal.IsComObject(feature)) System.Runtime.InteropServices.Marshal.ReleaseComObject(feature);
+        if (fc != null && System.Runtime.InteropServices.Marshal.IsComObject(fc)) System.Runtime.InteropServices.Marshal.ReleaseComObject(fc);
     }
 }
 
@@ -206,7 +206,7 @@ public static IGeometry BuildGeometry(string type, string json, ISpatialReferenc
                 if(points.Count==0 || points[points.Count-1].Longitude!=projected.Longitude || points[points.Count-1].Latitude!=projected.Latitude) points.Add(projected);
             }
         }
-        finally{ System.Runtime.InteropServices.Marshal.ReleaseComObject(wgs84); }
+        finally{ if (wgs84 != null && System.Runtime.InteropServices.Marshal.IsComObject(wgs84)) System.Runtime.InteropServices.Marshal.ReleaseComObject(wgs84); }
         if(type=="polygon") {
             // A closing vertex that repeats the first is removed because ring.Close() adds its
             // own.
@@ -221,17 +221,17 @@ public static IGeometry BuildGeometry(string type, string json, ISpatialReferenc
                 if(!ring.IsExterior) ring.ReverseOrientation();
                 ((IGeometryCollection)result).AddGeometry(ring,Type.Missing,Type.Missing);
                 ((ITopologicalOperator2)result).IsKnownSimple=true;
-            }finally{ System.Runtime.InteropServices.Marshal.ReleaseComObject(ring); }
+            }finally{ if (ring != null && System.Runtime.InteropServices.Marshal.IsComObject(ring)) System.Runtime.InteropServices.Marshal.ReleaseComObject(ring); }
         }
         else if(type=="polyline") { if(points.Count<2) throw new InvalidOperationException("折线至少需要两个不同的点。"); foreach(var position in points) AddPosition((IPointCollection)result,position); }
-    } catch { System.Runtime.InteropServices.Marshal.ReleaseComObject(result); throw; }
+    } catch { if (result != null && System.Runtime.InteropServices.Marshal.IsComObject(result)) System.Runtime.InteropServices.Marshal.ReleaseComObject(result); throw; }
     return result;
 }
 
 static void AddPosition(IPointCollection points, GeoJSON.Net.Geometry.Position position) {
     IPoint value=new PointClass(); value.PutCoords(position.Longitude,position.Latitude);
     try{ points.AddPoint(value,Type.Missing,Type.Missing); }
-    finally{ System.Runtime.InteropServices.Marshal.ReleaseComObject(value); }
+    finally{ if (value != null && System.Runtime.InteropServices.Marshal.IsComObject(value)) System.Runtime.InteropServices.Marshal.ReleaseComObject(value); }
 }
 
 static double Cross(GeoJSON.Net.Geometry.Position a,GeoJSON.Net.Geometry.Position b,GeoJSON.Net.Geometry.Position c) {
@@ -305,6 +305,6 @@ public static void Delete(string path, int id) {
     var fc=GeoWorkBLL.GetFeatureClassByPath(path);
     IFeature feature=null;
     try{ ExecuteEdit(fc,()=>{ feature=fc.GetFeature(id); feature.Delete(); }); }
-    finally{ if(feature!=null) System.Runtime.InteropServices.Marshal.ReleaseComObject(feature); System.Runtime.InteropServices.Marshal.ReleaseComObject(fc); }
+    finally{ if (feature != null && System.Runtime.InteropServices.Marshal.IsComObject(feature)) System.Runtime.InteropServices.Marshal.ReleaseComObject(feature); if (fc != null && System.Runtime.InteropServices.Marshal.IsComObject(fc)) System.Runtime.InteropServices.Marshal.ReleaseComObject(fc); }
 }
 } }

@@ -33,7 +33,7 @@ namespace BaseGeoDataOnline.BLL
                 {
                     var field = GeoWorkBLL.CreateField(GeoWorkBLL.BuildFieldParam(name, ESRI.ArcGIS.Geodatabase.esriFieldType.esriFieldTypeString, 255, true, 15, 2, ""));
                     try { if (GeoWorkBLL.AddField(field, fc, out msg) == -1) throw new InvalidOperationException(msg); }
-                    finally { if (field != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(field); }
+                    finally { if (field != null && System.Runtime.InteropServices.Marshal.IsComObject(field)) System.Runtime.InteropServices.Marshal.ReleaseComObject(field); }
                 }
                 // The stored x/y fields keep the original BD-09 values, while the geometry uses
                 // the converted ones.
@@ -41,7 +41,7 @@ namespace BaseGeoDataOnline.BLL
                 {
                     var field = GeoWorkBLL.CreateField(GeoWorkBLL.BuildFieldParam(name, ESRI.ArcGIS.Geodatabase.esriFieldType.esriFieldTypeDouble, 0, true, 15, 9, ""));
                     try { if (GeoWorkBLL.AddField(field, fc, out msg) == -1) throw new InvalidOperationException(msg); }
-                    finally { if (field != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(field); }
+                    finally { if (field != null && System.Runtime.InteropServices.Marshal.IsComObject(field)) System.Runtime.InteropServices.Marshal.ReleaseComObject(field); }
                 }
                 // The flag is set only after the edit session starts, so the finally block never
                 // ends a session that was never opened.
@@ -52,16 +52,16 @@ namespace BaseGeoDataOnline.BLL
                     var wgs84 = Helper.TransProjectHelper2.Bd09_To_Wgs84(new GeoJSON.Net.Geometry.Position(result.y坐标, result.x坐标));
                     ESRI.ArcGIS.Geodatabase.IFeature feature;
                     if (!GeoWorkBLL.AddPointFeature(fc, record, wgs84.Longitude, wgs84.Latitude, out msg, out feature)) throw new InvalidOperationException(msg);
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(feature);
+                    if (feature != null && System.Runtime.InteropServices.Marshal.IsComObject(feature)) System.Runtime.InteropServices.Marshal.ReleaseComObject(feature);
                 }
                 // The flag is cleared before checking the save result, so a failed save is not
                 // ended a second time without saving.
-                bool saved = IxriNex.WorkSpace.EndEdit(fcPath, ref msg, true);
+                bool saved = IxriNex.WorkSpace.EndEdit(fcPath, out msg, true);
                 editing = false;
                 if (!saved) throw new InvalidOperationException(msg);
                 if (DialogChrome.Confirm("已导出 " + geocoderResults.Count + " 个地点。是否加入 ArcMap？", "导出搜索结果")) if (!MapControlBLL.AddMapLayer(fc, out msg)) throw new InvalidOperationException(msg);
             }
-            finally { if (editing) { IxriNex.WorkSpace.EndEdit(fcPath, ref msg, false); } System.Runtime.InteropServices.Marshal.ReleaseComObject(fc); }
+            finally { if (editing) { IxriNex.WorkSpace.EndEdit(fcPath, out msg, false); } if (fc != null && System.Runtime.InteropServices.Marshal.IsComObject(fc)) System.Runtime.InteropServices.Marshal.ReleaseComObject(fc); }
         }
     }
 }

@@ -7,6 +7,7 @@ using ESRI.ArcGIS.Catalog;
 using ESRI.ArcGIS.CatalogUI;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
+using IxriNex.VIew;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.Wpf;
 using System;
@@ -109,7 +110,7 @@ namespace BaseGeoDataOnline.Helper
                 MessageBox.Show(msg);
                 return false;
             }
-            var param = GeoWorkBLL.BuildFieldParam("名称", esriFieldType.esriFieldTypeString, 255, isNull: true, originalAlias: "");
+            var param = GeoWorkBLL.BuildFieldParam("名称", esriFieldType.esriFieldTypeString, 255, nullable: true, aliasName: "");
             if (GeoWorkBLL.AddField(GeoWorkBLL.CreateField(param), pFeatureClass, out msg) == -1)
             {
                 MessageBox.Show(msg);
@@ -117,7 +118,7 @@ namespace BaseGeoDataOnline.Helper
             }
             // Released only after the field is added; on the error paths the COM object is not
             // released here.
-            Marshal.ReleaseComObject(pFeatureClass);
+            if (pFeatureClass != null && Marshal.IsComObject(pFeatureClass)) Marshal.ReleaseComObject(pFeatureClass);
 
             Params.featurePath = lj;
             Params.fieldName = "名称";

@@ -81,9 +81,9 @@ namespace BaseGeoDataOnline.View
             // 底部按钮区
             var footer = DialogLayout.Footer(root);
             footer.Children.Add(DialogChrome.Button("取消",
-                (a, b) => { DialogResult = false; }, isDefault: false));
+                (a, b) => { DialogResult = false; }, primary: false));
             footer.Children.Add(DialogChrome.Button("保存",
-                Save, isDefault: true));
+                Save, primary: true));
 
             // 底部错误提示
             _error = new TextBlock
