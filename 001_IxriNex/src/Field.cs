@@ -546,7 +546,10 @@ namespace IxriNex
                 {
                     multidto = new List<FieldsTableDto>();
                 }
-
+                if (!Excel.SaveExcel(multidto, savePath, sheetName, out string msg))
+                {
+                    return "生成字段属性结构Excel表失败：" + msg;
+                }
                 return "生成字段属性结构Excel表成功";
             }
             catch (Exception ex)

@@ -130,11 +130,12 @@ namespace IxriNex
                 ITable fromTable = Table.GetTableByPath(path);
                 //start copy
                 WorkSpace.StartEdit(toTablePath);
-                if (!CopyRows(toTable, fromTable, fieldMapping, out string subMsg, whereClause, runText))
+                bool copied = CopyRows(toTable, fromTable, fieldMapping, out string subMsg, whereClause, runText);
+                if (!copied)
                 {
                     msgList.Add(sourceName + "：" + subMsg);
                 }
-                if (!WorkSpace.EndEdit(toTablePath, out string endEditMsg, true))
+                if (!WorkSpace.EndEdit(toTablePath, out string endEditMsg, copied))
                 {
                     msgList.Add(sourceName + "：" + endEditMsg);
                 }

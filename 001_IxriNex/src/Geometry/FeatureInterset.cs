@@ -4,6 +4,7 @@ using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace IxriNex.Geometry
 {
@@ -18,7 +19,7 @@ namespace IxriNex.Geometry
         /// <param name="featureGeo"></param>
         /// <param name="featureClass"></param>
         /// <param name="fieldNames"></param>
-        /// <param name="returnNoInterset">是否返回和图层无相交的面积,map(null,intersetValue)</param>
+        /// <param name="returnNoInterset">是否返回和图层无相交的面积,map(DBNull,intersetValue)</param>
         /// <returns></returns>
         public static Dictionary<List<object>, double> GetIntersetValue(IGeometry featureGeo, IFeatureClass featureClass,List<string> fieldNames,string whereClause="", bool returnNoInterset = false)
         {
@@ -40,6 +41,9 @@ namespace IxriNex.Geometry
                     {
                         values.Add(FieldValue.GetValue(feature, fieldName));
                     }
+                    // Lists compare by reference, so an equal combination already in the result is
+                    // used as the key.
+                    values = result.Keys.FirstOrDefault(k => k.SequenceEqual(values)) ?? values;
                     if (result.ContainsKey(values))
                     {
                         // Overlapping source features each add their full overlap, so the sums can
@@ -61,8 +65,12 @@ namespace IxriNex.Geometry
             if (returnNoInterset && !erareGeo.IsEmpty)
             {
                 var erArea = (erareGeo as IArea).Area;
+                // A dictionary takes no null key: the uncovered area counts as no attribute value,
+                // DBNull.Value for every field.
+                var noValues = fieldNames.Select(n => (object)DBNull.Value).ToList();
+                noValues = result.Keys.FirstOrDefault(k => k.SequenceEqual(noValues)) ?? noValues;
                 if (erArea > 0)
-                    result[null] = erArea;
+                    result[noValues] = (result.ContainsKey(noValues) ? result[noValues] : 0) + erArea;
             }
             return result;
         }
@@ -73,7 +81,7 @@ namespace IxriNex.Geometry
         /// <param name="featureGeo"></param>
         /// <param name="featureClass"></param>
         /// <param name="fieldName"></param>
-        /// <param name="returnNoInterset">是否返回和图层无相交的面积,map(null,intersetValue)</param>
+        /// <param name="returnNoInterset">是否返回和图层无相交的面积,map(DBNull,intersetValue)</param>
         /// <returns></returns>
         public static Dictionary<object, double> GetIntersetValue(IGeometry featureGeo, IFeatureClass featureClass, string fieldName, string whereClause = "", bool returnNoInterset = false)
         {
@@ -105,8 +113,9 @@ namespace IxriNex.Geometry
             if (returnNoInterset && !erareGeo.IsEmpty)
             {
                 var erArea = (erareGeo as IArea).Area;
+                // A dictionary takes no null key: the uncovered area counts as no attribute value.
                 if (erArea > 0)
-                    result[null] = erArea;
+                    result[DBNull.Value] = (result.ContainsKey(DBNull.Value) ? result[DBNull.Value] : 0) + erArea;
             }
 
             return result;

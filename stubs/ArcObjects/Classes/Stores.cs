@@ -340,10 +340,23 @@ namespace ESRI.ArcGIS.Geodatabase
             using (var writer = Shapefile.OpenWrite(File(table.Name, ".shp"), options))
                 foreach (var row in table.Rows.Values)
                 {
-                    writer.Geometry = row[table.ShapeIndex] is GeometryBase g && !g.IsEmpty ? g.ToNts() : null;
+                    writer.Geometry = row[table.ShapeIndex] is GeometryBase g && !g.IsEmpty ? g.ToNts() : Empty(def.GeometryType);
                     writer.Fields.SetValues(indexes.Select((index, i) => DbfValue(attributes[i], row[index])).ToList());
                     writer.Write();
                 }
+        }
+
+        /// <summary>A row with no shape is written as an empty one, a null shape record.</summary>
+        static NetTopologySuite.Geometries.Geometry Empty(esriGeometryType type)
+        {
+            var factory = GeometryBase.Factory;
+            switch (type)
+            {
+                case esriGeometryType.esriGeometryPoint: return factory.CreatePoint();
+                case esriGeometryType.esriGeometryMultipoint: return factory.CreateMultiPoint();
+                case esriGeometryType.esriGeometryPolyline: return factory.CreateMultiLineString();
+                default: return factory.CreateMultiPolygon();
+            }
         }
 
         static ShapeType ShapeTypeOf(esriGeometryType type)
