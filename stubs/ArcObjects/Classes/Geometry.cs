@@ -87,7 +87,7 @@ namespace ESRI.ArcGIS.Geometry
         internal static GeometryBase FromNts(NtsGeometry g, ISpatialReference sr)
         {
             if (g is NetTopologySuite.Geometries.Point p)
-                return new PointClass { Parts = { new List<V> { p.IsEmpty ? new V(double.NaN, double.NaN) : new V(p.X, p.Y) } }, Sr = sr };
+                return PointClass.At(p.IsEmpty ? new V(double.NaN, double.NaN) : new V(p.X, p.Y), sr);
             return Of(g, (int)g.Dimension, sr);
         }
         int Dimension => (int)ToNts().Dimension;

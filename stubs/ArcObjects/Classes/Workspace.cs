@@ -136,6 +136,9 @@ namespace ESRI.ArcGIS.Geodatabase
             if (kind != "fc" && kind != "table") return null;
             table = Store.Load(name);
             _tables[table.Name] = table;
+            // A table first read during an edit session is rolled back to what was read.
+            if (_session != null) _session[table.Name] = table.Copy();
+            if (_operation != null) _operation[table.Name] = table.Copy();
             return table;
         }
         internal TableData Require(string name) => Table(name) ?? throw new ArgumentException("The dataset " + name + " was not found.");
