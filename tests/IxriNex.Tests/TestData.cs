@@ -90,12 +90,14 @@ public static class Data
     }
 
     /// <summary>Runs act on the first open form of type T once it shows, from a timer on the dialog's own message loop.</summary>
-    public static void WhenShown<T>(Action<T> act) where T : Form
+    public static void WhenShown<T>(Action<T> act) where T : Form => WhenShown(f => f is T, f => act((T)f));
+
+    public static void WhenShown(Func<Form, bool> match, Action<Form> act)
     {
         var timer = new Timer { Interval = 50 };
         timer.Tick += (s, e) =>
         {
-            var form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+            var form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && match(f));
             if (form == null) return;
             timer.Stop();
             timer.Dispose();
@@ -103,6 +105,9 @@ public static class Data
         };
         timer.Start();
     }
+
+    public static bool IsMessageBox(Form f) => f.GetType().Name == "MessageBoxForm";
+    public static void Accept(Form f) => ((Button)f.AcceptButton).PerformClick();
 
     public static IEnumerable<Control> All(Control root) => root.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
 }
