@@ -268,10 +268,10 @@ namespace ESRI.ArcGIS.Geodatabase
         {
             string path = System.IO.Path.GetFullPath(fileName).TrimEnd('/', '\\');
             if (!Directory.Exists(path)) throw new DirectoryNotFoundException("The workspace " + fileName + " does not exist.");
+            string key = GetType().Name + "|" + path;
             lock (Open)
             {
-                if (!Open.TryGetValue(path, out var workspace) || workspace.Store.GetType() != NewStore(path).GetType())
-                    Open[path] = workspace = new WorkspaceClass(NewStore(path));
+                if (!Open.TryGetValue(key, out var workspace)) Open[key] = workspace = new WorkspaceClass(NewStore(path));
                 return workspace;
             }
         }
@@ -280,7 +280,7 @@ namespace ESRI.ArcGIS.Geodatabase
             string path = System.IO.Path.Combine(parentDirectory, Name);
             if (Directory.Exists(path)) throw new IOException("The workspace " + path + " already exists.");
             Directory.CreateDirectory(path);
-            lock (Open) Open.Remove(System.IO.Path.GetFullPath(path).TrimEnd('/', '\\'));
+            lock (Open) Open.Remove(GetType().Name + "|" + System.IO.Path.GetFullPath(path).TrimEnd('/', '\\'));
             return new WorkspaceNameClass(this, path);
         }
     }
