@@ -74,15 +74,17 @@ namespace BaseGeoDataOnline.UI
                     start.IsEnabled = false;
                     await actions.RunBatchSearchAsync(addresses, city.Text.Trim(), option.IsChecked == true, _running.Token,
                         new Progress<string>(text => progress.Text = text));
-                    DialogResult = true;
+                    if (IsVisible) DialogResult = true;
                 }
-                catch (OperationCanceledException) { DialogResult = false; }
+                catch (OperationCanceledException) { if (IsVisible) DialogResult = false; }
                 catch (Exception ex) { error.Text = ex.Message; start.IsEnabled = true; }
                 finally { _running = null; }
             }, true);
             start.IsDefault = !batch;
             footer.Children.Add(start);
             Content = panel;
+            // Closing the window while a batch runs cancels it.
+            Closed += (a, e) => _running?.Cancel();
         }
     }
 }

@@ -28,14 +28,17 @@ namespace BaseGeoDataOnline.UI
             footer.Children.Add(cancel);
             panel.Children.Add(text);
             Content = panel;
+            // Closing the window cancels the work, whose end then has no dialog left to close.
+            bool closed = false;
+            Closed += (a, e) => { closed = true; cancellation.Cancel(); };
             ContentRendered += async (a, e) =>
             {
                 try
                 {
                     await work(cancellation.Token, new Progress<string>(t => text.Text = t));
-                    DialogResult = true;
+                    if (!closed) DialogResult = true;
                 }
-                catch (OperationCanceledException) { DialogResult = false; }
+                catch (OperationCanceledException) { if (!closed) DialogResult = false; }
                 catch (Exception ex)
                 {
                     text.Text = ex.Message;

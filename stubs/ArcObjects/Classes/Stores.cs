@@ -321,7 +321,8 @@ namespace ESRI.ArcGIS.Geodatabase
 
         public override void Save(TableData table)
         {
-            Delete(table.Name);
+            foreach (var extension in new[] { ".shp", ".shx", ".dbf", ".prj", ".cpg" })
+                if (System.IO.File.Exists(File(table.Name, extension))) System.IO.File.Delete(File(table.Name, extension));
             var attributes = table.Fields.Where(f => f.Type != esriFieldType.esriFieldTypeOID && f.Type != esriFieldType.esriFieldTypeGeometry).ToList();
             var indexes = attributes.Select(f => table.Fields.IndexOf(f)).ToList();
             var dbfFields = attributes.Select(DbfOf).ToArray();
