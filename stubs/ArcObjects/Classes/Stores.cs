@@ -53,7 +53,7 @@ namespace ESRI.ArcGIS.Geodatabase
     {
         sealed class Entry { public string Name, Kind, Dataset, Wkt; }
         readonly List<Entry> _catalog;
-        public JsonStore(string path, bool personal) : base(path)
+        public JsonStore(string path) : base(path)
         {
             string file = File("catalog", ".json");
             _catalog = System.IO.File.Exists(file) ? JsonConvert.DeserializeObject<List<Entry>>(System.IO.File.ReadAllText(file)) : new List<Entry>();

@@ -112,7 +112,7 @@ namespace ESRI.ArcGIS.Geodatabase
     }
 
     /// <summary>A workspace: a folder of shapefiles, or the stand-in's .gdb / .mdb store.</summary>
-    internal sealed class WorkspaceClass : IWorkspace, IFeatureWorkspace, IWorkspaceEdit, IWorkspaceEdit2, IDataset
+    internal sealed class WorkspaceClass : IWorkspace, IFeatureWorkspace, IWorkspaceEdit, IWorkspaceEdit2
     {
         internal readonly Store Store;
         readonly Dictionary<string, TableData> _tables = new Dictionary<string, TableData>(StringComparer.OrdinalIgnoreCase);
@@ -122,11 +122,6 @@ namespace ESRI.ArcGIS.Geodatabase
 
         public WorkspaceClass(Store store) { Store = store; }
         public string PathName => Store.Path;
-        public string Name => System.IO.Path.GetFileName(Store.Path);
-        public esriDatasetType Type => esriDatasetType.esriDTContainer;
-        public IEnumDataset Subsets => get_Datasets(esriDatasetType.esriDTAny);
-        public IWorkspace Workspace => this;
-        public void Delete() { throw new NotSupportedException("A workspace cannot be deleted through IDataset."); }
 
         internal TableData Table(string name)
         {
@@ -479,11 +474,11 @@ namespace ESRI.ArcGIS.DataSourcesGDB
 {
     public class FileGDBWorkspaceFactoryClass : Geodatabase.WorkspaceFactoryBase
     {
-        internal override Geodatabase.Store NewStore(string path) => new Geodatabase.JsonStore(path, false);
+        internal override Geodatabase.Store NewStore(string path) => new Geodatabase.JsonStore(path);
     }
     public class AccessWorkspaceFactoryClass : Geodatabase.WorkspaceFactoryBase
     {
-        internal override Geodatabase.Store NewStore(string path) => new Geodatabase.JsonStore(path, true);
+        internal override Geodatabase.Store NewStore(string path) => new Geodatabase.JsonStore(path);
     }
 }
 
