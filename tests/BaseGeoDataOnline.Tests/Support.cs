@@ -7,14 +7,6 @@ using ESRI.ArcGIS.Geometry;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
-public sealed class TempDir : IDisposable
-{
-    public readonly string Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "bgdo" + Guid.NewGuid().ToString("N"));
-    public TempDir() { Directory.CreateDirectory(Path); }
-    public string this[string relative] => Path + "\\" + relative;
-    public void Dispose() { try { Directory.Delete(Path, true); } catch (IOException) { } }
-}
-
 public static class Support
 {
     static MxApplicationClass _app;

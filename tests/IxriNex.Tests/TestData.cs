@@ -11,16 +11,6 @@ using Nts = NetTopologySuite.Geometries;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>A temporary folder; data paths are joined with \ as the library's callers write them.</summary>
-public sealed class TempDir : IDisposable
-{
-    public readonly string Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ixri" + Guid.NewGuid().ToString("N"));
-    public TempDir() { Directory.CreateDirectory(Path); }
-    public string this[string relative] => Path + "\\" + relative;
-    public string Local(params string[] parts) => System.IO.Path.Combine(new[] { Path }.Concat(parts).ToArray());
-    public void Dispose() { try { Directory.Delete(Path, true); } catch (IOException) { } }
-}
-
 public static class Data
 {
     public const string Wgs84Prj = "GEOGCS[\"GCS_WGS_1984\",DATUM[\"D_WGS_1984\",SPHEROID[\"WGS_1984\",6378137.0,298.257223563]],PRIMEM[\"Greenwich\",0.0],UNIT[\"Degree\",0.0174532925199433]]";
