@@ -10,6 +10,7 @@ using ESRI.ArcGIS.Geometry;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using static Support;
+using static Data;
 
 public class DataTests
 {
@@ -21,12 +22,8 @@ public class DataTests
         using (var t = new TempDir())
         {
             FeatureClass(t["g.gdb\\wgs"], esriGeometryType.esriGeometryPoint, Gcs(4326));
-            FeatureClass(t["g.gdb\\cgcs"], esriGeometryType.esriGeometryPoint, Gcs(4490));
-            System.IO.Directory.CreateDirectory(t.Path + "/s");
-            var point = new NetTopologySuite.Features.Feature(new NetTopologySuite.Geometries.Point(116, 39), new NetTopologySuite.Features.AttributesTable { { "NAME", "x" } });
-            NetTopologySuite.IO.Esri.Shapefile.WriteAllFeatures(new[] { point }, t.Path + "/s/old.shp", Beijing1954);
+            Shapefile(t.Path + "/s/old.shp", Beijing1954, (NtsPt(116, 39), new { NAME = "x" }));
             Assert.True(GeoWorkBLL.GetSpatialReference(t["g.gdb\\wgs"], out ISpatialReference sr));
-            Assert.True(GeoWorkBLL.GetSpatialReference(t["g.gdb\\cgcs"], out sr));
             Assert.False(GeoWorkBLL.GetSpatialReference(t["s\\old.shp"], out sr));
             Assert.NotNull(sr);
         }

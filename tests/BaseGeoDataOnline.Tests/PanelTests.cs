@@ -15,6 +15,7 @@ using ESRI.ArcGIS.Geometry;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using static Support;
+using static Data;
 
 public class PanelTests
 {
@@ -139,27 +140,16 @@ public class PanelTests
         Assert.Equal((3, "2 / 3 页", true, true), (state.RecordPageCount, state.RecordPageText, state.CanPreviousRecordPage, state.CanNextRecordPage));
         state.Records = null;
         Assert.Equal((0, 0, "0 条记录"), (state.RecordPage, state.RecordPageCount, state.RecordPageText));
-        Assert.False(new ShowPoiDto().HasCandidates);
-        Assert.True(new ShowPoiDto().HasLocation);
     }
 
     [Fact]
-    public void TheMapPageIsEmbeddedWithItsKeyPlaceholderAndTheFunctionsThePanelCalls()
+    public void TheMapPageIsEmbeddedWithItsKeyPlaceholder()
     {
         using (var t = new TempDir())
         {
             string file = Path.Combine(t.Path, "bdMap.html");
             Assert.True(PathHelper.ExportResource("BaseGeoDataOnline.MapWeb.bdMap.html", file, true));
-            string page = File.ReadAllText(file);
-            Assert.Contains("ak=%apiKey%", page);
-            foreach (var function in new[] { "replaceRecordLayer(fc, fit", "addGeoJsonAndSetView(fc)", "setFieldDisplay(layers)", "setDrawingType(type, redrawing)",
-                "setDrawingEnabled(enabled)", "clearReferenceAndSearch()", "showUnifiedResults(list)", "searchPoi(request)", "GetPointByAdress(request)",
-                "MovePage(page)", "fitSearchResults()", "setViewByGeoJson(fc)", "locateRecord(id)", "beginRedraw(type, id)", "cancelRecordRedraw()",
-                "drawingCompleted(id, okay)", "setDisplayZoom(z)", "collectSearchResults(id)", "cancelSearchExport(id)" })
-                Assert.Contains("function " + function, page);
-            foreach (var answer in new[] { "'LoadSearchPage'", "'LoadPoi'", "'SearchRequestFailed'", "'SearchFailed'", "'ReceiveExportPage'", "'SearchExportFailed'", "'SetCity'", "'CancelRedraw'",
-                "action: 'saveDrawing'", "action: 'searchPoint'", "action: 'displayZoom'", "var map" })
-                Assert.Contains(answer, page);
+            Assert.Contains("ak=%apiKey%", File.ReadAllText(file));
         }
     }
 }

@@ -7,6 +7,7 @@ using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
 using Xunit;
 using static Support;
+using static Data;
 
 public class RecordTests
 {

@@ -5,8 +5,6 @@ using ESRI.ArcGIS.ArcMapUI;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
 
-[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
-
 public static class Support
 {
     static MxApplicationClass _app;
@@ -25,12 +23,10 @@ public static class Support
 
     public static ISpatialReference Gcs(int code) => new SpatialReferenceEnvironmentClass().CreateGeographicCoordinateSystem(code);
 
-    public static IPoint Pt(double x, double y) { IPoint p = new PointClass(); p.PutCoords(x, y); return p; }
-
     public static IGeometry Ring(params (double x, double y)[] xy)
     {
         IPointCollection points = new PolygonClass();
-        foreach (var (x, y) in xy) points.AddPoint(Pt(x, y));
+        foreach (var (x, y) in xy) points.AddPoint(Data.Pt(x, y));
         return (IGeometry)points;
     }
 
@@ -41,14 +37,5 @@ public static class Support
         foreach (var name in fields)
             IxriNex.Field.AddField(path, new IxriNex.Field.FieldParamDto { 字段名称 = name, 字段别名 = name, 字段类型 = esriFieldType.esriFieldTypeString, 字段长度 = 5, 允许为空 = true }, out msg);
         return IxriNex.FeatureClass.GetFeatureClassByPath(path);
-    }
-
-    public static int Add(IFeatureClass fc, IGeometry shape, params (string field, object value)[] values)
-    {
-        var feature = fc.CreateFeature();
-        feature.Shape = shape;
-        foreach (var v in values) feature.set_Value(fc.FindField(v.field), v.value);
-        feature.Store();
-        return feature.OID;
     }
 }

@@ -145,6 +145,8 @@ public class GeometryTests
             var inside = FeatureInterset.GetIntersetPixelValue(Rect(0, 10, 20, 20), raster);
             Assert.Equal(new Dictionary<object, int> { { 1, 32 }, { 2, 32 } }, inside);
             Assert.Null(Raster.GetRasterByPath(t["g.gdb\\none"]));
+            File.WriteAllText(t.Local("g.gdb", "dem.prj"), Cgcs2000Gk117Prj);
+            Assert.True(IxriNex.SpatialReference.IsSrProject(t["g.gdb\\dem"]));
         }
     }
 }

@@ -119,7 +119,7 @@ public class MapTests
         Element.SetElementText(titles, "新标题");
         Element.SetElementSize(titles, 18m);
         Assert.Equal(("新标题", 18m), (title.Text, ((stdole.StdFontClass)title.Symbol.Font).Size));
-        var color = new RgbColorClass { Red = 255 };
+        var color = new RgbColorClass();
         Element.SetFillShapeElementColor(Element.FindElementsByName(document, "box"), color);
         Assert.Same(color, ((SimpleFillSymbolClass)box.Symbol).Color);
         Assert.Same(outline, box.Symbol.Outline);

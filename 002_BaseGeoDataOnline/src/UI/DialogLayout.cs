@@ -4,7 +4,9 @@ using System.Windows.Media;
 
 namespace BaseGeoDataOnline.UI
 {
-    // 对话框的根布局与底部按钮行。
+    /// <summary>
+    /// 对话框的根布局与底部按钮行。
+    /// </summary>
     public static class DialogLayout
     {
         /// <summary>

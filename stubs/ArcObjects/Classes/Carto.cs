@@ -18,12 +18,7 @@ namespace stdole
 
 namespace ESRI.ArcGIS.Display
 {
-    public class RgbColorClass : IRgbColor
-    {
-        public int Red { get; set; }
-        public int Green { get; set; }
-        public int Blue { get; set; }
-    }
+    public class RgbColorClass : IRgbColor { }
 
     public class SimpleLineSymbolClass : ILineSymbol, ISymbol { }
 

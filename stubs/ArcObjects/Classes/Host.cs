@@ -92,7 +92,6 @@ namespace ESRI.ArcGIS.Desktop.AddIns
         protected virtual bool Initialize(object hook) => true;
         protected virtual void Shutdown() { }
         internal bool HostInitialize(object hook) => Initialize(hook);
-        internal void HostShutdown() => Shutdown();
     }
 
     public abstract class Button
@@ -124,8 +123,8 @@ namespace ESRI.ArcGIS.ArcMapUI
     /// <summary>The ArcMap application: its document, its add-ins' commands and dockable windows.</summary>
     public class MxApplicationClass : IApplication, IMxApplication, IDockableWindowManager
     {
-        readonly List<Desktop.AddIns.AddInEntryPoint> _entryPoints = new List<Desktop.AddIns.AddInEntryPoint>();
         readonly Dictionary<string, string> _classes = new Dictionary<string, string>();
+        readonly Dictionary<string, XElement> _windows = new Dictionary<string, XElement>();
         Assembly _assembly;
         readonly Dictionary<string, object> _created = new Dictionary<string, object>();
         public IDocument Document { get; } = new MxDocumentClass();
@@ -138,15 +137,14 @@ namespace ESRI.ArcGIS.ArcMapUI
             var assembly = _assembly = Assembly.LoadFrom(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(manifestPath)), (string)addIn.Attribute("library")));
             string ns = (string)addIn.Attribute("namespace");
             foreach (var element in addIn.Descendants().Where(e => e.Name.LocalName == "Button" && e.Attribute("class") != null || e.Name.LocalName == "DockableWindow"))
+            {
                 _classes[(string)element.Attribute("id")] = ns + "." + (string)element.Attribute("class");
+                if (element.Name.LocalName == "DockableWindow") _windows[(string)element.Attribute("id")] = element;
+            }
             Type[] types;
             try { types = assembly.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
             foreach (var type in types.Where(t => !t.IsAbstract && t.IsSubclassOf(typeof(Desktop.AddIns.AddInEntryPoint))))
-            {
-                var entry = (Desktop.AddIns.AddInEntryPoint)Activator.CreateInstance(type, true);
-                entry.HostInitialize(this);
-                _entryPoints.Add(entry);
-            }
+                ((Desktop.AddIns.AddInEntryPoint)Activator.CreateInstance(type, true)).HostInitialize(this);
         }
 
         object Create(string id)
@@ -162,26 +160,37 @@ namespace ESRI.ArcGIS.ArcMapUI
             return button.Enabled;
         }
         public void ClickCommand(string id) { ((Desktop.AddIns.Button)Create(id)).HostClick(); }
-        public void Shutdown() { foreach (var entry in _entryPoints) entry.HostShutdown(); }
 
         public IDockableWindow GetDockableWindow(UID dockWindowID)
         {
             string id = Convert.ToString(dockWindowID.Value);
-            return _classes.ContainsKey(id) ? new DockableWindowSite(this, (Desktop.AddIns.DockableWindow)Create(id)) : null;
+            return _classes.ContainsKey(id) ? new DockableWindowSite(this, (Desktop.AddIns.DockableWindow)Create(id), _windows[id]) : null;
         }
 
+        /// <summary>Shows a dockable window's control in a plain form captioned and sized from the manifest; closing the form hides the window.</summary>
         sealed class DockableWindowSite : IDockableWindow
         {
-            readonly MxApplicationClass _app; readonly Desktop.AddIns.DockableWindow _window;
-            public DockableWindowSite(MxApplicationClass app, Desktop.AddIns.DockableWindow window) { _app = app; _window = window; }
-            public bool IsVisible() => _app._visible.Contains(_window);
+            readonly MxApplicationClass _app; readonly Desktop.AddIns.DockableWindow _window; readonly XElement _element;
+            public DockableWindowSite(MxApplicationClass app, Desktop.AddIns.DockableWindow window, XElement element) { _app = app; _window = window; _element = element; }
+            public bool IsVisible() => _app._forms.TryGetValue(_window, out var form) && form.Visible;
             public void Show(bool Show)
             {
-                if (Show && !_app._children.ContainsKey(_window)) _app._children[_window] = _window.HostCreate(_app);
-                if (Show) _app._visible.Add(_window); else _app._visible.Remove(_window);
+                _app._forms.TryGetValue(_window, out var form);
+                if (!Show) { form?.Hide(); return; }
+                if (form == null)
+                {
+                    if (!_app._children.TryGetValue(_window, out var child))
+                        (_app._children[_window] = child = Control.FromHandle(_window.HostCreate(_app))).Dock = DockStyle.Fill;
+                    var placement = _element.Elements().First(e => e.Name.LocalName == "InitialPlacement");
+                    form = _app._forms[_window] = new Form { Text = (string)_element.Attribute("caption"), Width = (int)placement.Attribute("width"), Height = (int)placement.Attribute("height") };
+                    form.Controls.Add(child);
+                    // The control outlives the form, so the button can show it again in a new one.
+                    form.FormClosing += (sender, e) => { form.Controls.Remove(child); _app._forms.Remove(_window); };
+                }
+                form.Show();
             }
         }
-        readonly HashSet<Desktop.AddIns.DockableWindow> _visible = new HashSet<Desktop.AddIns.DockableWindow>();
-        readonly Dictionary<Desktop.AddIns.DockableWindow, IntPtr> _children = new Dictionary<Desktop.AddIns.DockableWindow, IntPtr>();
+        readonly Dictionary<Desktop.AddIns.DockableWindow, Control> _children = new Dictionary<Desktop.AddIns.DockableWindow, Control>();
+        readonly Dictionary<Desktop.AddIns.DockableWindow, Form> _forms = new Dictionary<Desktop.AddIns.DockableWindow, Form>();
     }
 }

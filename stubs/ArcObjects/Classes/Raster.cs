@@ -1,5 +1,6 @@
 // Stand-in for ArcObjects' raster datasets (ArcObjects cannot be had here): Esri ASCII grids (.asc)
-// in a workspace folder are read as single-band rasters.
+// in a workspace folder are read as single-band rasters, with the spatial reference of a .prj
+// beside them.
 using System;
 using System.Globalization;
 using System.IO;
@@ -17,7 +18,15 @@ namespace ESRI.ArcGIS.Geodatabase
         public esriDatasetType Type => esriDatasetType.esriDTRasterDataset;
         public IEnumDataset Subsets => new EnumDataset(Enumerable.Empty<IDataset>());
         public IWorkspace Workspace => _ws;
-        public ISpatialReference SpatialReference => null;
+        /// <summary>Read from the grid's .prj, as a shapefile's is; an unknown system without one.</summary>
+        public ISpatialReference SpatialReference
+        {
+            get
+            {
+                string prj = Path.ChangeExtension(_ws.Store.RasterPath(Name), ".prj");
+                return File.Exists(prj) ? SpatialReferences.FromWkt(File.ReadAllText(prj)) : new UnknownCoordinateSystemClass();
+            }
+        }
         public void Delete() { _ws.Store.Delete(Name); }
         public IRaster CreateDefaultRaster() => new AsciiGridRaster(_ws.Store.RasterPath(Name));
     }
