@@ -19,14 +19,7 @@ namespace ESRI.ArcGIS.Geodatabase
         public IEnumDataset Subsets => new EnumDataset(Enumerable.Empty<IDataset>());
         public IWorkspace Workspace => _ws;
         /// <summary>Read from the grid's .prj, as a shapefile's is; an unknown system without one.</summary>
-        public ISpatialReference SpatialReference
-        {
-            get
-            {
-                string prj = Path.ChangeExtension(_ws.Store.RasterPath(Name), ".prj");
-                return File.Exists(prj) ? SpatialReferences.FromWkt(File.ReadAllText(prj)) : new UnknownCoordinateSystemClass();
-            }
-        }
+        public ISpatialReference SpatialReference => SpatialReferences.FromPrj(Path.ChangeExtension(_ws.Store.RasterPath(Name), ".prj"));
         public void Delete() { _ws.Store.Delete(Name); }
         public IRaster CreateDefaultRaster() => new AsciiGridRaster(_ws.Store.RasterPath(Name));
     }

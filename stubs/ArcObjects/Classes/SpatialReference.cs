@@ -54,6 +54,9 @@ namespace ESRI.ArcGIS.Geometry
             return FromCs(cs, wkt);
         }
 
+        /// <summary>The spatial reference a .prj file holds; an unknown system when there is no such file.</summary>
+        internal static ISpatialReference FromPrj(string path) => FromWkt(System.IO.File.Exists(path) ? System.IO.File.ReadAllText(path) : null);
+
         internal static ISpatialReference FromCs(CoordinateSystem cs, string wkt)
         {
             SpatialReferenceBase sr;

@@ -232,8 +232,7 @@ namespace ESRI.ArcGIS.Geodatabase
             if (table.IsFeatureClass)
             {
                 var type = Shapefile.GetShapeType(shp);
-                string prj = File(name, ".prj");
-                var sr = System.IO.File.Exists(prj) ? SpatialReferences.FromWkt(System.IO.File.ReadAllText(prj)) : new UnknownCoordinateSystemClass();
+                var sr = SpatialReferences.FromPrj(File(name, ".prj"));
                 table.Fields.Add(new FieldClass
                 {
                     Name = "Shape", AliasName = "Shape", Type = esriFieldType.esriFieldTypeGeometry, Required = true,
