@@ -98,6 +98,7 @@ namespace IxriNex
             if (table.RowCount(null) != 0)
             {
                 msg = string.Format("运行失败：该属性表已存在记录，请在空表上新建字段！");
+                if (table != null && Marshal.IsComObject(table)) Marshal.ReleaseComObject(table);
                 return false;
             }
             msg = "运行完成！";
@@ -107,8 +108,10 @@ namespace IxriNex
                 //根据参数新建字段
                 IField field = Field.CreateField(param);
                 //检索字段添加的错误参数
-                if (Field.AddField(table, field, out msg) == -1)
+                if (Field.AddField(table, field, out string addMsg) == -1)
                 {
+                    // Failure messages are kept and joined, so a later success cannot hide them.
+                    msg = success ? addMsg : msg + "\r\n" + addMsg;
                     success = false;
                 }
                 else

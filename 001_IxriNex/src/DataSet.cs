@@ -69,8 +69,9 @@ namespace IxriNex
             }
             catch
             {
-                // Any error while opening or scanning is treated as not found.
-                return null;
+                // An error while opening or scanning is passed on, so it is not taken for missing
+                // data.
+                throw;
             }
         }
 

@@ -191,10 +191,11 @@ namespace IxriNex
             DeBug.LoadOnlyMode(targetFC, type, true);
 
             // The target is cleared only when delete is true; on failure the method returns before
-            // any source is opened, releasing only the target.
+            // any source is opened, switching load-only mode off and releasing the target.
             if (delete && !DeleteFeatures(targetFC, out msg, runText))
             {
                 msg = "复制要素记录失败：" + msg;
+                DeBug.LoadOnlyMode(targetFC, type, false);
                 if (targetFC != null && Marshal.IsComObject(targetFC)) Marshal.ReleaseComObject(targetFC);
                 return false;
             }
@@ -262,6 +263,7 @@ namespace IxriNex
             if (delete && !DeleteFeatures(targetFC, out msg, runText))
             {
                 msg = "复制要素记录失败：" + msg;
+                DeBug.LoadOnlyMode(targetFC, type, false);
                 if (targetFC != null && Marshal.IsComObject(targetFC)) Marshal.ReleaseComObject(targetFC);
                 return false;
             }
@@ -349,7 +351,7 @@ namespace IxriNex
         /// <returns></returns>
         private static bool CopyFeatures(IFeatureClass targetFC, IFeatureClass sourceFC, Field.SimpleFieldMappings fieldMapping, out string msg, string whereClause = "", TextBox runText = null)
         {
-
+            IFeatureCursor cur = null;
             try
             {
                 // Both Z flags are read once per source so DeBug.SameZ can adapt every geometry to
@@ -360,8 +362,8 @@ namespace IxriNex
                 // pair, so it must run before the loop reads FromFieldIndex and ToFieldIndex.
                 fieldMapping.GetFieldIndex(sourceFC, targetFC);
                 // Buffered insert cursor; every new feature for this source goes through this one
-                // cursor.
-                IFeatureCursor cur = targetFC.Insert(true);    //使用游标
+                // cursor, released in the finally block on every exit.
+                cur = targetFC.Insert(true);    //使用游标
 
                 int featureDoing = 0;
                 // The total uses the same where clause as the loop, so the progress count matches
@@ -413,7 +415,6 @@ namespace IxriNex
 
                     cur.InsertFeature(targetFeatureBuffer);
                 }
-                if (cur != null && System.Runtime.InteropServices.Marshal.IsComObject(cur)) System.Runtime.InteropServices.Marshal.ReleaseComObject(cur);
                 msg = "导入记录完成！";
                 return true;
 
@@ -424,6 +425,10 @@ namespace IxriNex
                 // reported with its stack trace.
                 msg = $"导入出错，错误信息：{exception.Message}\r\n{exception.StackTrace}";
                 return false;
+            }
+            finally
+            {
+                if (cur != null && System.Runtime.InteropServices.Marshal.IsComObject(cur)) System.Runtime.InteropServices.Marshal.ReleaseComObject(cur);
             }
 
         }
@@ -438,13 +443,14 @@ namespace IxriNex
         /// <returns></returns>
         private static bool CopyCenterFeatures(IFeatureClass targetFC, IFeatureClass sourceFC, Field.SimpleFieldMappings fieldMapping, out string msg, string whereClause = "", TextBox runText = null)
         {
+            IFeatureCursor cur = null;
             try
             {
                 // Z flags and field indexes are prepared once per source, as in CopyFeatures.
                 bool sourceHasZ = FeatureClass.HasZValue(sourceFC);
                 bool target_HasZ = FeatureClass.HasZValue(targetFC);
                 fieldMapping.GetFieldIndex(sourceFC, targetFC);
-                IFeatureCursor cur = targetFC.Insert(true);    //使用游标
+                cur = targetFC.Insert(true);    //使用游标
 
                 int featureDoing = 0;
                 int featureCountTotal = sourceFC.FeatureCount(new QueryFilterClass() { WhereClause = whereClause });
@@ -486,7 +492,6 @@ namespace IxriNex
 
                     cur.InsertFeature(targetFeatureBuffer);
                 }
-                if (cur != null && System.Runtime.InteropServices.Marshal.IsComObject(cur)) System.Runtime.InteropServices.Marshal.ReleaseComObject(cur);
                 msg = "导入记录完成！";
                 return true;
 
@@ -495,6 +500,10 @@ namespace IxriNex
             {
                 msg = $"导入出错，错误信息：{exception.Message}\r\n{exception.StackTrace}";
                 return false;
+            }
+            finally
+            {
+                if (cur != null && System.Runtime.InteropServices.Marshal.IsComObject(cur)) System.Runtime.InteropServices.Marshal.ReleaseComObject(cur);
             }
 
         }

@@ -245,6 +245,7 @@ namespace IxriNex
              esriFeatureType featureType = esriFeatureType.esriFTSimple,
              double referenceScale = 0,esriUnits referenceScaleUnits = esriUnits.esriUnknownUnits)
         {
+            IFeatureWorkspace pFeatureWorkspace = null;
             try
             {
                 string dataSetName;
@@ -254,7 +255,6 @@ namespace IxriNex
                 string workspacepath = WorkSpace.GetWorkPathByDataPath(featureClassPath, out dataSetName, out featureclassname, out wType);
 
                 //创建工作空间
-                IFeatureWorkspace pFeatureWorkspace;
                 if (!WorkSpace.CreateWorkspace(workspacepath, out msg, out pFeatureWorkspace))
                 {
                     return null;
@@ -265,6 +265,7 @@ namespace IxriNex
                 //清空 要素类或要素数据集
                 if (!DataSet.DeleteGeoData(featureClassPath, out msg))
                 {
+                    if (pFeatureWorkspace != null && Marshal.IsComObject(pFeatureWorkspace)) Marshal.ReleaseComObject(pFeatureWorkspace);
                     return null;
                 }
                 //创建图层
@@ -278,10 +279,11 @@ namespace IxriNex
                 //如果有数据集，则在数据集里创建图层，否则在工作空间下新建图层
                 if (!string.IsNullOrEmpty(dataSetName))
                 {
-                    IFeatureDataset featureDataset = pFeatureWorkspace.OpenFeatureDataset(dataSetName);
-                    // Dataset lookup relies on OpenFeatureDataset returning null for a missing
-                    // dataset. The new dataset takes the class's spatial reference, while an
-                    // existing dataset keeps its own.
+                    IFeatureDataset featureDataset = null;
+                    // Opening a missing dataset throws, which leaves featureDataset null. The new
+                    // dataset takes the class's spatial reference, while an existing dataset keeps
+                    // its own.
+                    try { featureDataset = pFeatureWorkspace.OpenFeatureDataset(dataSetName); } catch (COMException) { }
                     if (featureDataset == null)
                     {
                         featureDataset = pFeatureWorkspace.CreateFeatureDataset(dataSetName, spatialReference);
@@ -312,8 +314,7 @@ namespace IxriNex
                         featureClass = pFeatureWorkspace.CreateFeatureClass(featureclassname, fields, null, null, featureType, "Shape", "");
                     }
                 }
-                // The workspace is released even when featureClass is null, but not on the early
-                // returns above or when an exception is thrown.
+                // The workspace is released even when featureClass is null.
                 if (pFeatureWorkspace != null && Marshal.IsComObject(pFeatureWorkspace)) Marshal.ReleaseComObject(pFeatureWorkspace);
                 #endregion
                 if (featureClass != null)
@@ -329,6 +330,7 @@ namespace IxriNex
             catch (Exception ex)
             {
                 msg = "创建要素类失败：" + ex.Message + "\r\n" + ex.StackTrace;
+                if (pFeatureWorkspace != null && Marshal.IsComObject(pFeatureWorkspace)) Marshal.ReleaseComObject(pFeatureWorkspace);
                 return null;
             }
         }
@@ -371,6 +373,7 @@ namespace IxriNex
         /// <returns></returns>
         private static IFeatureClass CreatEmptyFeatureClass(string featureClassPath, IFeatureClass sourceFc, string shapeFieldName, out string msg, esriFeatureType featureType = esriFeatureType.esriFTSimple)
         {
+            IFeatureWorkspace pFeatureWorkspace = null;
             try
             {
                 #region  字段
@@ -393,7 +396,6 @@ namespace IxriNex
                 string workspacepath = WorkSpace.GetWorkPathByDataPath(featureClassPath, out dataSetName, out featureclassname, out wType);
 
                 //创建工作空间
-                IFeatureWorkspace pFeatureWorkspace;
                 if (!WorkSpace.CreateWorkspace(workspacepath, out msg, out pFeatureWorkspace))
                 {
                     return null;
@@ -404,6 +406,7 @@ namespace IxriNex
                 //清空 要素类或要素数据集
                 if (!DataSet.DeleteGeoData(featureClassPath, out msg))
                 {
+                    if (pFeatureWorkspace != null && Marshal.IsComObject(pFeatureWorkspace)) Marshal.ReleaseComObject(pFeatureWorkspace);
                     return null;
                 }
                 IFeatureClass featureClass = null;
@@ -411,7 +414,8 @@ namespace IxriNex
                 //如果有数据集，则在数据集里创建图层，否则在工作空间下新建图层
                 if (!string.IsNullOrEmpty(dataSetName))
                 {
-                    IFeatureDataset featureDataset = pFeatureWorkspace.OpenFeatureDataset(dataSetName);
+                    IFeatureDataset featureDataset = null;
+                    try { featureDataset = pFeatureWorkspace.OpenFeatureDataset(dataSetName); } catch (COMException) { }
                     if (featureDataset == null)
                     {
                         featureDataset = pFeatureWorkspace.CreateFeatureDataset(dataSetName, spatialReference);
@@ -461,6 +465,7 @@ namespace IxriNex
             catch (Exception ex)
             {
                 msg = "创建要素类失败：" + ex.Message + "\r\n" + ex.StackTrace;
+                if (pFeatureWorkspace != null && Marshal.IsComObject(pFeatureWorkspace)) Marshal.ReleaseComObject(pFeatureWorkspace);
                 return null;
             }
         }

@@ -47,10 +47,11 @@ namespace IxriNex
 
             int fieldIndex = table.FindField(fieldName);
 
-            // FindField returns -1 when no field has this name. That early return leaves the table
-            // unreleased, because the release below is reached only when the field is found.
+            // FindField returns -1 when no field has this name; the table is released on that
+            // early return too.
             if (fieldIndex == -1)
             {
+                if (table != null && System.Runtime.InteropServices.Marshal.IsComObject(table)) System.Runtime.InteropServices.Marshal.ReleaseComObject(table);
                 return null;
             }
             // The field is read before the table is released, so the caller gets the field object
@@ -83,9 +84,10 @@ namespace IxriNex
             foreach (string path in dataPaths)
             {
                 List<string> names = new List<string>();
-                // A path that does not open as a table makes table null, and reading Fields then
-                // throws. Nothing here skips such a path.
+                // A path that does not open as a table gives the empty result, as no field is
+                // common to all tables then.
                 ITable table = Table.GetTableByPath(path);
+                if (table == null) return fieldNames;
                 IFields pFields = table.Fields;
                 int fieldsNum = pFields.FieldCount;
                 for (int fieldIndex = 0; fieldIndex < fieldsNum; fieldIndex++)
@@ -213,8 +215,13 @@ namespace IxriNex
             foreach (var item in dataList)
             {
                 ITable sourcetable = Table.GetTableByPath(item);
-                // A path that does not open as a table makes sourcetable null, and this call then
-                // throws.
+                // A path that does not open as a table fails like an empty path.
+                if (sourcetable == null)
+                {
+                    esriFieldType = esriFieldType.esriFieldTypeOID;
+                    msg = "获取字段类型失败：找不到属性表";
+                    return false;
+                }
                 int index = sourcetable.FindField(fieldName);
 
                 // The first table that lacks the field stops the loop. It is released first, so no
@@ -308,7 +315,8 @@ namespace IxriNex
         public static string GetShapeAreaFieldName(string dataPath)
         {
             IFeatureClass featureClass = FeatureClass.GetFeatureClassByPath(dataPath);
-            string shapeArea = featureClass.AreaField.Name;
+            // A point or line class has no area field, so null is returned.
+            string shapeArea = featureClass.AreaField?.Name;
             if (featureClass != null && System.Runtime.InteropServices.Marshal.IsComObject(featureClass)) System.Runtime.InteropServices.Marshal.ReleaseComObject(featureClass);
             return shapeArea;
         }

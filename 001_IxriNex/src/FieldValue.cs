@@ -23,6 +23,8 @@ namespace IxriNex
         /// <returns></returns>
         public static List<string> GetUniqueValue(string dataPath, string strFld, string whereClause = "")
         {
+            ITable pTable = null;
+            ICursor pCursor = null;
             try
             {
                 // A dataPath may list several tables joined by ';'; empty entries are dropped, so
@@ -35,7 +37,7 @@ namespace IxriNex
                 List<string> dataPathList = dataPath.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries).ToList<string>();
                 foreach (string fullData in dataPathList)
                 {
-                    ITable pTable = Table.GetTableByPath(fullData);
+                    pTable = Table.GetTableByPath(fullData);
                     // One table that cannot be opened makes the whole call return null, discarding
                     // values already gathered from earlier tables.
                     if (pTable == null) { return null; }
@@ -43,7 +45,7 @@ namespace IxriNex
                     pQueryFilter.WhereClause = whereClause;
                     // A non-recycling cursor is used because the statistics object walks the rows
                     // itself.
-                    ICursor pCursor = pTable.Search(pQueryFilter, false);
+                    pCursor = pTable.Search(pQueryFilter, false);
 
                     IDataStatistics pDataStatistics = new DataStatisticsClass();
                     pDataStatistics.Field = strFld;
@@ -69,6 +71,8 @@ namespace IxriNex
                     // freed before the next path is opened.
                     if (pCursor != null && Marshal.IsComObject(pCursor)) Marshal.ReleaseComObject(pCursor);
                     if (pTable != null && Marshal.IsComObject(pTable)) Marshal.ReleaseComObject(pTable);
+                    pCursor = null;
+                    pTable = null;
                 }
                 return uniques;
 
@@ -76,7 +80,9 @@ namespace IxriNex
             catch
             {
                 // Any failure, including a bad whereClause or field name, is folded into a null
-                // result.
+                // result, after the open cursor and table are released.
+                if (pCursor != null && Marshal.IsComObject(pCursor)) Marshal.ReleaseComObject(pCursor);
+                if (pTable != null && Marshal.IsComObject(pTable)) Marshal.ReleaseComObject(pTable);
                 return null;
             }
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace IxriNex
 {
@@ -48,10 +49,14 @@ namespace IxriNex
             Random rand = new Random();
 
 
+            // Starting centroids are distinct data values picked at random, so they lie in the
+            // data's range whatever its scale and no two start equal.
+            double[] values = data.Distinct().ToArray();
+            int[] indexes = Enumerable.Range(0, values.Length).ToArray();
+            Shuffle(indexes, rand);
             for (int i = 0; i < numClusters; i++)
             {
-                // Starting centroids lie in [0, 1), regardless of the data's range.
-                centroids[i] = rand.NextDouble();
+                centroids[i] = values[indexes[i]];
             }
 
             double[,] memberships = new double[numClusters, data.Length];
@@ -66,12 +71,12 @@ namespace IxriNex
                         double denominator = 0;
                         for (int k = 0; k < numClusters; k++)
                         {
-                            denominator += Distance(data[j], centroids[k]);
+                            denominator += Math.Pow(d / Distance(data[j], centroids[k]), 2 / (fuzziness - 1));
                         }
-                        // Membership is based on this distance over the sum of distances to all
-                        // centroids, raised to 1/(fuzziness-1); fuzziness must not be 1 or the
-                        // exponent divides by zero.
-                        memberships[i, j] = 1 / (Math.Pow(d / denominator, 1 / (fuzziness - 1)));
+                        // Fuzzy c-means membership: one over the sum of the distance ratios to every
+                        // centroid raised to 2/(fuzziness-1), so a point's memberships add up to 1;
+                        // fuzziness must not be 1 or the exponent divides by zero.
+                        memberships[i, j] = 1 / denominator;
                     }
                 }
 

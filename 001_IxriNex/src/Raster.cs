@@ -149,7 +149,9 @@ namespace IxriNex
             // There is no null check, so a path that does not resolve throws a
             // NullReferenceException when PixelType is read.
             IRaster pRaster = GetRasterByPath(rasterPath);
-            return (pRaster as IRasterProps).PixelType;
+            rstPixelType pixelType = (pRaster as IRasterProps).PixelType;
+            if (pRaster != null && System.Runtime.InteropServices.Marshal.IsComObject(pRaster)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pRaster);
+            return pixelType;
         }
     }
 }

@@ -200,12 +200,13 @@ namespace IxriNex
         private static bool CopyRows(ITable targetTable, ITable sourceTable, Field.SimpleFieldMappings fieldMapping, out string msg
             , string whereClause = "", TextBox runText = null)
         {
+            ICursor targetCursor = null;
             try
             {
                 fieldMapping.GetFieldIndex(sourceTable, targetTable);
                 // Uses a buffered insert cursor (true). Rows are written when the cursor flushes
-                // or is released.
-                ICursor targetCursor = targetTable.Insert(true);
+                // or is released, which the finally block does on every exit.
+                targetCursor = targetTable.Insert(true);
                 int index = 0;
                 // The count uses the same where clause as the loop, so the progress total matches
                 // the rows actually copied.
@@ -226,9 +227,8 @@ namespace IxriNex
                             }
                             catch (Exception exfield)
                             {
-                                // The first field that cannot be converted stops the copy. Rows
-                                // already inserted stay in the buffered cursor, and msg names the
-                                // source table and the row OID.
+                                // The first field that cannot be converted stops the copy, and msg
+                                // names the source table and the row OID.
                                 msg = "字段值导入失败：" +
                                     "\r\n在源表[" + Table.GetTableName(sourceTable) + "]"
                                     + string.Format("\r\n在记录ID[{0}]", pRow.OID) +
@@ -239,7 +239,6 @@ namespace IxriNex
                     }
                     targetCursor.InsertRow(pRowBuffer);
                 }
-                if (targetCursor != null && System.Runtime.InteropServices.Marshal.IsComObject(targetCursor)) System.Runtime.InteropServices.Marshal.ReleaseComObject(targetCursor);
                 msg = "导入记录完成！";
                 return true;
             }
@@ -247,6 +246,10 @@ namespace IxriNex
             {
                 msg = string.Format("导入记录出错，错误信息：{0}\r\n{1}", ex.Message, ex.StackTrace);
                 return false;
+            }
+            finally
+            {
+                if (targetCursor != null && System.Runtime.InteropServices.Marshal.IsComObject(targetCursor)) System.Runtime.InteropServices.Marshal.ReleaseComObject(targetCursor);
             }
         }
     }

@@ -89,8 +89,8 @@ namespace IxriNex
         public static bool IsSrProject(string dataPath)
         {
             // Returns true only when every path has a projected coordinate system; an unknown
-            // reference counts as not projected. If dataPath is empty, GetSpatialReference returns
-            // null and the foreach throws.
+            // reference counts as not projected, and so does an empty dataPath.
+            if (string.IsNullOrEmpty(dataPath)) return false;
             foreach (ISpatialReference pSR in GetSpatialReference(dataPath))
             {
                 if (pSR == null)

@@ -131,24 +131,27 @@ namespace IxriNex
         /// <returns></returns>
         public static ITable CreatEmptyTable(string tablePath, out string msg)
         {
+            IFeatureWorkspace workspace = null;
             try
             {
                 string workspaceNamePath = WorkSpace.GetWorkPathByDataPath(tablePath, out string datasetName, out string tableName, out WorkSpace.WorkSpaceType _);
                 // Creates the workspace if needed and opens it, so an existing workspace is
                 // reused.
-                if (!WorkSpace.CreateWorkspace(workspaceNamePath, out msg, out IFeatureWorkspace workspace))
+                if (!WorkSpace.CreateWorkspace(workspaceNamePath, out msg, out workspace))
                 {
                     return null;
                 }
-                // The existing data is deleted before the dataset-path check. An invalid dataset
-                // path can therefore still remove the old data and then fail.
-                if (!DataSet.DeleteGeoData(tablePath, out msg))
-                {
-                    return null;
-                }
+                // The dataset-path check comes before the existing data is deleted, so an invalid
+                // dataset path leaves the old data in place.
                 if (!string.IsNullOrEmpty(datasetName))
                 {
                     msg = "创建表失败：无法在数据集中创建表。请指定非数据集的路径";
+                    if (workspace != null && System.Runtime.InteropServices.Marshal.IsComObject(workspace)) System.Runtime.InteropServices.Marshal.ReleaseComObject(workspace);
+                    return null;
+                }
+                if (!DataSet.DeleteGeoData(tablePath, out msg))
+                {
+                    if (workspace != null && System.Runtime.InteropServices.Marshal.IsComObject(workspace)) System.Runtime.InteropServices.Marshal.ReleaseComObject(workspace);
                     return null;
                 }
                 ITable pTable = workspace.CreateTable(tableName, new FieldsClass(), null, null, "");
@@ -166,6 +169,7 @@ namespace IxriNex
             catch (Exception ex)
             {
                 msg = "创建表失败：" + ex.Message + "\r\n" + ex.StackTrace;
+                if (workspace != null && System.Runtime.InteropServices.Marshal.IsComObject(workspace)) System.Runtime.InteropServices.Marshal.ReleaseComObject(workspace);
                 return null;
             }
         }
@@ -210,20 +214,23 @@ namespace IxriNex
         /// <returns></returns>
         private static ITable CreatEmptyTable(string tablePath, IFields fields, out string msg)
         {
+            IFeatureWorkspace workspace = null;
             try
             {
                 string workspaceNamePath = WorkSpace.GetWorkPathByDataPath(tablePath, out string datasetName, out string tableName, out WorkSpace.WorkSpaceType _);
-                if (!WorkSpace.CreateWorkspace(workspaceNamePath, out msg, out IFeatureWorkspace workspace))
-                {
-                    return null;
-                }
-                if (!DataSet.DeleteGeoData(tablePath, out msg))
+                if (!WorkSpace.CreateWorkspace(workspaceNamePath, out msg, out workspace))
                 {
                     return null;
                 }
                 if (!string.IsNullOrEmpty(datasetName))
                 {
                     msg = "创建表失败：无法在数据集中创建表。请指定非数据集的路径";
+                    if (workspace != null && System.Runtime.InteropServices.Marshal.IsComObject(workspace)) System.Runtime.InteropServices.Marshal.ReleaseComObject(workspace);
+                    return null;
+                }
+                if (!DataSet.DeleteGeoData(tablePath, out msg))
+                {
+                    if (workspace != null && System.Runtime.InteropServices.Marshal.IsComObject(workspace)) System.Runtime.InteropServices.Marshal.ReleaseComObject(workspace);
                     return null;
                 }
                 ITable pTable = workspace.CreateTable(tableName, fields, null, null, "");
@@ -241,6 +248,7 @@ namespace IxriNex
             catch (Exception ex)
             {
                 msg = "创建表失败：" + ex.Message + "\r\n" + ex.StackTrace;
+                if (workspace != null && System.Runtime.InteropServices.Marshal.IsComObject(workspace)) System.Runtime.InteropServices.Marshal.ReleaseComObject(workspace);
                 return null;
             }
         }

@@ -38,6 +38,7 @@ namespace IxriNex
                 int fieldIndex = pFields.FindField(FieldName);
                 if (fieldIndex == -1)
                 {
+                    if (inputTable != null && System.Runtime.InteropServices.Marshal.IsComObject(inputTable)) System.Runtime.InteropServices.Marshal.ReleaseComObject(inputTable);
                     return null;
                 }
                 esriFieldType pFieldType = pFields.get_Field(fieldIndex).Type;

@@ -32,16 +32,15 @@ namespace IxriNex
             }
             try
             {
-                // A file at a drive root, e.g. "C:\a.shp", has no grandparent.
-                // GetDirectoryName("C:\") is null, so ToLower on the null extension throws and the
-                // method returns null.
+                // A file at a drive root, e.g. "C:\a.shp", has no grandparent: GetDirectoryName("C:\")
+                // is null, so its extension stays null and the folder is taken.
                 string parentPath = Path.GetDirectoryName(fcPath);
                 string parentParentPath = Path.GetDirectoryName(parentPath);
                 string dataSetName = Path.GetFileName(parentPath);
                 string dataName = Path.GetFileName(fcPath);
                 string extension = Path.GetExtension(dataName).ToLower();
                 string extension_Parent = Path.GetExtension(parentPath).ToLower();
-                string extension_ParentParent = Path.GetExtension(parentParentPath).ToLower();
+                string extension_ParentParent = Path.GetExtension(parentParentPath)?.ToLower();
                 // The parent is tested before the grandparent so that a feature class stored
                 // directly in a geodatabase resolves to it. Example: "D:\d\x.gdb\roads" gives
                 // "D:\d\x.gdb"; "D:\d\x.gdb\ds\roads" fails this test and gives "D:\d\x.gdb"
@@ -101,7 +100,7 @@ namespace IxriNex
                 dataName = Path.GetFileName(fcPath);
                 string extension = Path.GetExtension(dataName).ToLower();
                 string extension_Parent = Path.GetExtension(parentPath).ToLower();
-                string extension_ParentParent = Path.GetExtension(parentParentPath).ToLower();
+                string extension_ParentParent = Path.GetExtension(parentParentPath)?.ToLower();
                 // The data file's own extension is tested first. A .dbf or .shp therefore resolves
                 // to its folder as a File workspace even when that folder's name ends in .gdb or
                 // .mdb.
@@ -408,9 +407,9 @@ namespace IxriNex
             try
             {
                 IWorkspaceEdit workspaceEdit = WorkSpace.GetWorkspaceByPath(WorkSpace.GetWorkPathByDataPath(dataPath)) as IWorkspaceEdit;
-                // Steps run in the reverse order of StartEdit: the operation is closed before the
-                // session.
-                workspaceEdit.StopEditOperation();
+                // Steps run in the reverse order of StartEdit: the operation, if still open, is
+                // closed before the session.
+                if ((workspaceEdit as IWorkspaceEdit2)?.IsInEditOperation != false) workspaceEdit.StopEditOperation();
                 workspaceEdit.StopEditing(save);
                 if (save)
                 {
@@ -429,8 +428,9 @@ namespace IxriNex
                     msg = "保存编辑失败：" + e.Message + "\r\n" + e.StackTrace;
                     string msg_temp;
                     // After a failed save, the session is ended without saving so the workspace is
-                    // not left in edit mode. The inner call passes save=false, whose catch never
-                    // recurses, so at most one extra call runs; its message is appended to msg.
+                    // not left in edit mode; an operation already stopped is not stopped again. The
+                    // inner call passes save=false, whose catch never recurses, so at most one extra
+                    // call runs; its message is appended to msg.
                     WorkSpace.EndEdit(dataPath,out msg_temp,false);//停止编辑不保存
                     msg += "\r\n" + msg_temp;
                     return false;

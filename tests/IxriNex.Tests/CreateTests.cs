@@ -56,6 +56,8 @@ public class CreateTests
             Assert.Equal(4490, ((IProjectedCoordinateSystem)list[1]).GeographicCoordinateSystem.FactoryCode);
             Assert.True(SpatialReference.IsSrProject(t["gk.shp"]));
             Assert.False(SpatialReference.IsSrProject(t["geo.shp"] + ";" + t["gk.shp"]));
+            Assert.False(SpatialReference.IsSrProject(t["gk.shp"] + ";" + t["none.shp"]));
+            Assert.False(SpatialReference.IsSrProject(""));
             Assert.Null(SpatialReference.GetSpatialReference(""));
         }
     }
@@ -71,8 +73,9 @@ public class CreateTests
             Assert.Equal(4326, ((IGeoDataset)fc.FeatureDataset).SpatialReference.FactoryCode);
 
             Shapefile(t.Local("s", "wells.shp"), Wgs84Prj, (NtsPt(1, 1), new { NAME = "w", DEPTH = 12.5 }));
-            var copy = FeatureClass.CreatEmptyFeatureClass(t["s\\wells.shp"], t["g.gdb\\wells"], out msg);
+            var copy = FeatureClass.CreatEmptyFeatureClass(t["s\\wells.shp"], t["g.gdb\\FD2\\wells"], out msg);
             Assert.True(copy != null, msg);
+            Assert.Equal("FD2", copy.FeatureDataset.Name);
             Assert.Equal(esriGeometryType.esriGeometryPoint, copy.ShapeType);
             Assert.True(copy.FindField("NAME") >= 0 && copy.FindField("DEPTH") >= 0);
             Assert.Equal(0, copy.FeatureCount(null));
@@ -104,8 +107,10 @@ public class CreateTests
             var copy = Table.CreatEmptyTable(t["g.gdb\\t"], t["g.gdb\\t2"], out msg);
             Assert.True(copy != null, msg);
             Assert.True(copy.FindField("CODE") >= 0);
-            Assert.Null(Table.CreatEmptyTable(t["g.gdb\\FD\\t3"], out msg));
+            Assert.Null(Table.CreatEmptyTable(t["g.gdb\\FD\\t2"], out msg));
             Assert.Equal("创建表失败：无法在数据集中创建表。请指定非数据集的路径", msg);
+            Assert.Null(Table.CreatEmptyTable(t["g.gdb\\t"], t["g.gdb\\FD\\t2"], out msg));
+            Assert.True(Table.CheckIsExistTable(t["g.gdb\\t2"]));
             Assert.Null(Table.CreatEmptyTable(t["g.gdb\\none"], t["g.gdb\\t4"], out msg));
             Assert.Equal("创建表失败：未找到模板表", msg);
         }

@@ -108,6 +108,10 @@ public class FieldTests
             Assert.Contains("【字段长度】转换失败：值不为数值", msg);
             Assert.False(Field.BuildFieldsByExcel(t["g.gdb\\none"], xlsx, "Sheet1", out msg));
             Assert.Equal("当前需创建字段的属性表不存在", msg);
+            NewFeatureClass(t["g.gdb\\parcels"], esriGeometryType.esriGeometryPolygon);
+            Field.ExportFieldExcelModel(t.Local("area.xlsx"), new List<Field.FieldsTableDto> { Spec("1", "面积", "Shape_Area", "Float", "8", "3"), Spec("2", "名称", "NAME", "Char", "20") });
+            Field.BuildFieldsByExcel(t["g.gdb\\parcels"], t.Local("area.xlsx"), "Sheet1", out msg);
+            Assert.StartsWith("新建字段失败", msg);
         }
     }
 

@@ -50,10 +50,10 @@ namespace IxriNex.Geometry
             // -1 marks that no feature has been hit yet.
             int minOID = -1;
 
-            // Each pass rebuilds the search area from minius and minius + 100. minius runs 0, 10,
-            // 20, 40, 80, so the passes use (0,100), (10,110), (20,120), (40,140) and so on. The
-            // loop stops at the first pass that returns any feature, and the minimum is taken only
-            // over that pass's hits.
+            // Each pass searches the whole buffer of radius minius around the point (minius + 100
+            // only bounds Buff's retries when buffering fails). minius runs 0, 10, 20, 40, 80, so
+            // every feature nearer than the radius is hit. The loop stops at the first pass that
+            // returns any feature, and the minimum is taken over that pass's hits.
             while (count == 0 && i < 100)
             {
                 i++;

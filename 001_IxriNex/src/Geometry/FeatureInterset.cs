@@ -164,9 +164,7 @@ namespace IxriNex.Geometry
 
             if (pointCollection != null && System.Runtime.InteropServices.Marshal.IsComObject(pointCollection)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pointCollection);
 
-            // poly is the caller's featureGeo, so the caller must not use that geometry after this
-            // call.
-            if (poly != null && System.Runtime.InteropServices.Marshal.IsComObject(poly)) System.Runtime.InteropServices.Marshal.ReleaseComObject(poly);
+            // poly is the caller's featureGeo, so it is left for the caller to use and release.
 
             return values;
         }

@@ -58,9 +58,9 @@ namespace BaseGeoDataOnline.BLL
             try
             {
                 var featureWorkspace = (IWorkspaceEdit)((IDataset)featureClass).Workspace;
-                // The edit operation must be stopped before StopEditing. StopEditing(save) either
-                // commits or discards all edits made in the session.
-                featureWorkspace.StopEditOperation();
+                // The edit operation, if still open, must be stopped before StopEditing.
+                // StopEditing(save) either commits or discards all edits made in the session.
+                if ((featureWorkspace as IWorkspaceEdit2)?.IsInEditOperation != false) featureWorkspace.StopEditOperation();
                 featureWorkspace.StopEditing(save);
                 if (save)
                 {
@@ -76,9 +76,9 @@ namespace BaseGeoDataOnline.BLL
             {
                 if (save)
                 {
-                    // When a save fails, the session is stopped again without saving so that it
-                    // does not stay open. That call's own message is then overwritten by the
-                    // save-failure text.
+                    // When a save fails, the session is stopped without saving so that it does not
+                    // stay open; an operation already stopped is not stopped again. That call's own
+                    // message is then overwritten by the save-failure text.
                     EndEdit(featureClass, false, out msg);
                     msg = "保存编辑失败：" + e.Message;
                     return false;
@@ -105,7 +105,7 @@ namespace BaseGeoDataOnline.BLL
                 // The table overload mirrors the feature-class version and follows the same order
                 // and failure handling.
                 var featureWorkspace = (IWorkspaceEdit)((IDataset)table).Workspace;
-                featureWorkspace.StopEditOperation();
+                if ((featureWorkspace as IWorkspaceEdit2)?.IsInEditOperation != false) featureWorkspace.StopEditOperation();
                 featureWorkspace.StopEditing(save);
                 if (save)
                 {

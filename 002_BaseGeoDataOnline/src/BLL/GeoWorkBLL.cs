@@ -45,6 +45,7 @@ namespace BaseGeoDataOnline.BLL
                 pFeature = pFeatureCursor.NextFeature();
             }
 
+            if (pFeatureCursor != null && Marshal.IsComObject(pFeatureCursor)) Marshal.ReleaseComObject(pFeatureCursor);
             if (featureClass != null && Marshal.IsComObject(featureClass)) Marshal.ReleaseComObject(featureClass);
             return dtos;
         }
@@ -156,6 +157,7 @@ namespace BaseGeoDataOnline.BLL
                 }
             }
 
+            if (table != null && Marshal.IsComObject(table)) Marshal.ReleaseComObject(table);
             return list;
         }
 
@@ -175,6 +177,7 @@ namespace BaseGeoDataOnline.BLL
                 }
             }
 
+            if (table != null && Marshal.IsComObject(table)) Marshal.ReleaseComObject(table);
             return list;
         }
 
@@ -435,9 +438,10 @@ namespace BaseGeoDataOnline.BLL
         /// </summary>
         public static bool DeleteFeature(string featurePath, int oid, out string msg)
         {
+            IFeatureClass featureClass = null;
             try
             {
-                IFeatureClass featureClass = GetFeatureClassByPath(featurePath, out string type);
+                featureClass = GetFeatureClassByPath(featurePath, out string type);
                 IFeature feature = featureClass.GetFeature(oid);
                 if (feature != null)
                 {
@@ -451,6 +455,7 @@ namespace BaseGeoDataOnline.BLL
                 msg = "删除失败：" + e.Message;
                 return false;
             }
+            finally { if (featureClass != null && Marshal.IsComObject(featureClass)) Marshal.ReleaseComObject(featureClass); }
         }
 
         public static IFeatureClass CreatFeatureClass(string featurepath, ISpatialReference spatialReference, esriGeometryType esriGeometryType, out string msg)

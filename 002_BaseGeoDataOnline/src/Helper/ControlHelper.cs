@@ -114,10 +114,9 @@ namespace BaseGeoDataOnline.Helper
             if (GeoWorkBLL.AddField(GeoWorkBLL.CreateField(param), pFeatureClass, out msg) == -1)
             {
                 MessageBox.Show(msg);
+                if (pFeatureClass != null && Marshal.IsComObject(pFeatureClass)) Marshal.ReleaseComObject(pFeatureClass);
                 return false;
             }
-            // Released only after the field is added; on the error paths the COM object is not
-            // released here.
             if (pFeatureClass != null && Marshal.IsComObject(pFeatureClass)) Marshal.ReleaseComObject(pFeatureClass);
 
             Params.featurePath = lj;
@@ -232,7 +231,7 @@ namespace BaseGeoDataOnline.Helper
             }
             catch (Exception ex)
             {
-                Console.WriteLine("Error: " + ex.Message);
+                MessageBox.Show("Error: " + ex.Message);
                 return false;
             }
         }

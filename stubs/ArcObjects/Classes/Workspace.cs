@@ -176,7 +176,8 @@ namespace ESRI.ArcGIS.Geodatabase
             var table = Require(Name);
             return table.IsFeatureClass ? new GdbFeatureClass(this, table.Name) : new GdbTable(this, table.Name);
         }
-        public IFeatureDataset OpenFeatureDataset(string Name) => Store.Kind(Name) == "fds" ? new GdbFeatureDataset(this, Name) : null;
+        public IFeatureDataset OpenFeatureDataset(string Name) => Store.Kind(Name) == "fds" ? new GdbFeatureDataset(this, Name)
+            : throw new System.Runtime.InteropServices.COMException("The feature dataset " + Name + " was not found.");
         public IFeatureDataset CreateFeatureDataset(string Name, ISpatialReference SpatialReference)
         {
             if (Store.Kind(Name) != null) throw new ArgumentException("The dataset " + Name + " already exists.");
