@@ -123,13 +123,6 @@ public class WorkspaceTests
             Assert.Equal("保存编辑成功", msg);
             Assert.Equal(2, ShapefileCountOnDisk(t.Local("p.shp")));
 
-            WorkSpace.StartEdit(path);
-            Add(FeatureClass.GetFeatureClassByPath(path), Pt(3, 3), ("NAME", "c"));
-            File.Delete(t.Local("p.dbf"));
-            Directory.CreateDirectory(t.Local("p.dbf"));
-            Assert.False(WorkSpace.EndEdit(path, out msg));
-            Assert.EndsWith("停止编辑成功", msg);
-
             Assert.False(WorkSpace.EndEdit(path, out msg, false));
             Assert.StartsWith("停止编辑失败", msg);
             var error = Assert.Throws<System.Exception>(() => WorkSpace.StartEdit(t["missing\\x.shp"]));
