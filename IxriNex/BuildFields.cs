@@ -1,7 +1,5 @@
-using ESRI.ArcGIS.CatalogUI;
 using ESRI.ArcGIS.Geodatabase;
 using MiniExcelLibs;
-using MiniExcelLibs.Attributes;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -152,23 +150,22 @@ namespace IxriNex
                 {
                     // Starts true, so an option value not covered by the switch deletes the extra
                     // fields without asking.
-                    bool releaseAsk = true;
+                    bool deleteExtra = true;
                     switch (deleteOption)
                     {
                         case Control.ControlOption.Ask:
                             System.Windows.Forms.DialogResult dialogResult = System.Windows.Forms.MessageBox.Show("完成字段建设！属性表中存在以下非字段规范表字段，是否删除？\r\n" + string.Join("、", deleteFields), string.Empty, System.Windows.Forms.MessageBoxButtons.OKCancel);
-                            releaseAsk= dialogResult == System.Windows.Forms.DialogResult.OK;
+                            deleteExtra= dialogResult == System.Windows.Forms.DialogResult.OK;
                             break;
                         case Control.ControlOption.Yes:
-                            releaseAsk = true;
+                            deleteExtra = true;
                             break;
                         case Control.ControlOption.No:
-                            releaseAsk= false;
+                            deleteExtra= false;
                             break;
                     }
-                    if (releaseAsk)
+                    if (deleteExtra)
                     {
-                        int index = 0;
                         // Deletes in place while walking the live Fields collection: after a
                         // delete the next field shifts into slot i, so i is stepped back and
                         // fieldCount lowered to match. The same Required and name test as the
@@ -179,7 +176,6 @@ namespace IxriNex
                             IField field = table.Fields.Field[i];
                             if (!field.Required && !fieldNames.Contains(field.Name))
                             {
-                                index++;
                                 table.DeleteField(field);
                                 fieldCount--;
                                 i--;
@@ -233,7 +229,7 @@ namespace IxriNex
             }
             param.字段类型 = fieldType;
             //获取字段长度
-            if (!TransFieldLength2(dto.字段类型, dto.字段长度, type, out int fieldLength, out msg))
+            if (!TransFieldLengthByType(dto.字段类型, dto.字段长度, type, out int fieldLength, out msg))
             {
                 msgs.Add(msg);
             }
@@ -370,7 +366,7 @@ namespace IxriNex
             }
             // On the file path msg from the length parse is reused, and every branch overwrites
             // it, so it only shows through on the float and int failure branches.
-            bool is_int = TransFieldLength1(FieldLengthStr, out int FieldLength, out msg);
+            bool is_int = TransFieldLength(FieldLengthStr, out int FieldLength, out msg);
             switch (FieldTypeStr.ToLower())
             {
                 case "char":
@@ -455,7 +451,7 @@ namespace IxriNex
             }
             // The length parse uses its own message variable so that a text or date type still
             // succeeds even with a non-numeric length.
-            bool is_int = TransFieldLength1(FieldLengthStr, out int FieldLength, out string msg2);
+            bool is_int = TransFieldLength(FieldLengthStr, out int FieldLength, out string lengthMsg);
             switch (FieldTypeStr.ToLower())
             {
                 case "char":
@@ -483,7 +479,7 @@ namespace IxriNex
                     else
                     {
                         FieldType = esriFieldType.esriFieldTypeSmallInteger;
-                        msg = string.Format("【字段类型】转换失败：{0}", msg2);
+                        msg = string.Format("【字段类型】转换失败：{0}", lengthMsg);
                     }
                     return is_int;
                 case "long":
@@ -507,7 +503,7 @@ namespace IxriNex
                     else
                     {
                         FieldType = esriFieldType.esriFieldTypeSmallInteger;
-                        msg = string.Format("【字段类型】转换失败：{0}", msg2);
+                        msg = string.Format("【字段类型】转换失败：{0}", lengthMsg);
                     }
                     return is_int;
                 case "date":
@@ -528,7 +524,7 @@ namespace IxriNex
         /// <param name="FieldLength">字段长度</param>
         /// <param name="msg">返回执行情况</param>
         /// <returns></returns>
-        private static bool TransFieldLength1(string FieldLengthStr, out int FieldLength, out string msg)
+        private static bool TransFieldLength(string FieldLengthStr, out int FieldLength, out string msg)
         {
             try
             {
@@ -557,11 +553,11 @@ namespace IxriNex
         /// <param name="FieldLength">字段长度</param>
         /// <param name="msg">返回执行情况</param>
         /// <returns></returns>
-        private static bool TransFieldLength2(string FieldTypeStr, string FieldLengthStr, WorkSpace.WorkSpaceType type, out int FieldLength, out string msg)
+        private static bool TransFieldLengthByType(string FieldTypeStr, string FieldLengthStr, WorkSpace.WorkSpaceType type, out int FieldLength, out string msg)
         {
             try
             {
-                if (!TransFieldLength1(FieldLengthStr, out FieldLength, out msg))
+                if (!TransFieldLength(FieldLengthStr, out FieldLength, out msg))
                 {
                     return false;
                 }
@@ -647,7 +643,7 @@ namespace IxriNex
                     case WorkSpace.WorkSpaceType.File:
                         if (FieldType == esriFieldType.esriFieldTypeSingle || FieldType == esriFieldType.esriFieldTypeDouble)
                         {
-                            if (!TransFieldLength2(FieldTypeStr, FieldLengthStr, type, out int FieldLength, out msg))
+                            if (!TransFieldLengthByType(FieldTypeStr, FieldLengthStr, type, out int FieldLength, out msg))
                             {
                                 fieldDigit = -1;
                                 msg = "【小数位数】转换失败：字段长度转换失败";

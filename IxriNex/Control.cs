@@ -174,10 +174,10 @@ namespace IxriNex
                 // The final path is the chosen location plus the typed name, for example
                 // "C:\\data" and "roads" give "C:\\data\\roads".
                 string path = gxDialog.FinalLocation.FullName + "\\" + gxDialog.Name;
-                WorkSpace.GetWorkPathByDataPath(path, out string aa, out string bb, out WorkSpace.WorkSpaceType type1);
+                WorkSpace.GetWorkPathByDataPath(path, out _, out _, out WorkSpace.WorkSpaceType workspaceType);
                 // Only shapefile workspaces need an extension; inside other workspaces the name is
                 // used exactly as typed.
-                switch (type1)
+                switch (workspaceType)
                 {
                     case WorkSpace.WorkSpaceType.File:
                         switch (type)

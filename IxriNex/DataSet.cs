@@ -50,20 +50,20 @@ namespace IxriNex
             {
                 // The data path is split into its workspace path and dataset name; datasets are
                 // matched by name without extension.
-                string path = WorkSpace.GetWorkPathByDataPath(datapath, out string extension, out string name, out WorkSpace.WorkSpaceType spaceType);
+                string path = WorkSpace.GetWorkPathByDataPath(datapath, out _, out string dataName, out WorkSpace.WorkSpaceType _);
                 if (!WorkSpace.CheckIsExistWorkSpace(path))
                 {
                     return null;
                 }
                 // Every dataset that does not match is released as the loop goes on; the matched
                 // one is returned and belongs to the caller.
-                foreach (IDataset dataset1 in DatasetsLoop(path))
+                foreach (IDataset dataset in DatasetsLoop(path))
                 {
-                    if (dataset1.Name == Path.GetFileNameWithoutExtension(name))
+                    if (dataset.Name == Path.GetFileNameWithoutExtension(dataName))
                     {
-                        return dataset1;
+                        return dataset;
                     }
-                    if (dataset1 != null && Marshal.IsComObject(dataset1)) Marshal.ReleaseComObject(dataset1);
+                    if (dataset != null && Marshal.IsComObject(dataset)) Marshal.ReleaseComObject(dataset);
                 }
                 return null;
             }
@@ -100,22 +100,22 @@ namespace IxriNex
                     // the container itself.
                     if (dataset.Type == esriDatasetType.esriDTContainer)
                     {
-                        IEnumDataset iEnumDataset2 = null;
+                        IEnumDataset subsets = null;
                         try
                         {
-                            iEnumDataset2 = dataset.Subsets;
-                            iEnumDataset2.Reset();
-                            IDataset dataset2;
-                            while ((dataset2 = iEnumDataset2.Next()) != null)
+                            subsets = dataset.Subsets;
+                            subsets.Reset();
+                            IDataset subset;
+                            while ((subset = subsets.Next()) != null)
                             {
-                                yield return dataset2;
+                                yield return subset;
                             }
                         }
                         finally
                         {
-                            if (iEnumDataset2 != null && Marshal.IsComObject(iEnumDataset2))
+                            if (subsets != null && Marshal.IsComObject(subsets))
                             {
-                                Marshal.ReleaseComObject(iEnumDataset2);
+                                Marshal.ReleaseComObject(subsets);
                             }
                             // The container is released after its subsets are used up, while the
                             // top-level datasets yielded below are left to the caller.

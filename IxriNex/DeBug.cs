@@ -57,11 +57,11 @@ namespace IxriNex
                 else
                 {
                     //使用凸包再进行缓冲
-                    IGeometry Cut = topologicalOperator.ConvexHull();
-                    ITopologicalOperator cutTopologicalOperator = Cut as ITopologicalOperator;
-                    resultGeometry = cutTopologicalOperator.Buffer(radius);
-                    if (cutTopologicalOperator != null && Marshal.IsComObject(cutTopologicalOperator)) Marshal.ReleaseComObject(cutTopologicalOperator);
-                    if (Cut != null && Marshal.IsComObject(Cut)) Marshal.ReleaseComObject(Cut);
+                    IGeometry convexHull = topologicalOperator.ConvexHull();
+                    ITopologicalOperator hullTopologicalOperator = convexHull as ITopologicalOperator;
+                    resultGeometry = hullTopologicalOperator.Buffer(radius);
+                    if (hullTopologicalOperator != null && Marshal.IsComObject(hullTopologicalOperator)) Marshal.ReleaseComObject(hullTopologicalOperator);
+                    if (convexHull != null && Marshal.IsComObject(convexHull)) Marshal.ReleaseComObject(convexHull);
                 }
                
             }
@@ -120,11 +120,11 @@ namespace IxriNex
               else
                 {
                     //使用凸包再进行缓冲
-                    IGeometry Cut = topologicalOperator.ConvexHull();
-                    ITopologicalOperator lTopologicalOperator = Cut as ITopologicalOperator;
-                    resultGeometry = lTopologicalOperator.Buffer(radius);
-                    if (lTopologicalOperator != null && Marshal.IsComObject(lTopologicalOperator)) Marshal.ReleaseComObject(lTopologicalOperator);
-                    if (Cut != null && Marshal.IsComObject(Cut)) Marshal.ReleaseComObject(Cut);
+                    IGeometry convexHull = topologicalOperator.ConvexHull();
+                    ITopologicalOperator hullTopologicalOperator = convexHull as ITopologicalOperator;
+                    resultGeometry = hullTopologicalOperator.Buffer(radius);
+                    if (hullTopologicalOperator != null && Marshal.IsComObject(hullTopologicalOperator)) Marshal.ReleaseComObject(hullTopologicalOperator);
+                    if (convexHull != null && Marshal.IsComObject(convexHull)) Marshal.ReleaseComObject(convexHull);
                 }
 
             } 

@@ -357,7 +357,7 @@ namespace IxriNex
                 // Both Z flags are read once per source so DeBug.SameZ can adapt every geometry to
                 // the target's Z setting.
                 bool sourceHasZ = FeatureClass.HasZValue(sourceFC);
-                bool target_HasZ = FeatureClass.HasZValue(targetFC);
+                bool targetHasZ = FeatureClass.HasZValue(targetFC);
                 // Resolves the mapping's field indexes against this particular source and target
                 // pair, so it must run before the loop reads FromFieldIndex and ToFieldIndex.
                 fieldMapping.GetFieldIndex(sourceFC, targetFC);
@@ -378,7 +378,7 @@ namespace IxriNex
                     IFeatureBuffer targetFeatureBuffer = targetFC.CreateFeatureBuffer();
 
                     IGeometry geometry = sourceFeature.Shape;
-                    DeBug.SameZ(ref geometry, sourceHasZ, target_HasZ);
+                    DeBug.SameZ(ref geometry, sourceHasZ, targetHasZ);
 
                     targetFeatureBuffer.Shape = geometry;
 
@@ -448,7 +448,7 @@ namespace IxriNex
             {
                 // Z flags and field indexes are prepared once per source, as in CopyFeatures.
                 bool sourceHasZ = FeatureClass.HasZValue(sourceFC);
-                bool target_HasZ = FeatureClass.HasZValue(targetFC);
+                bool targetHasZ = FeatureClass.HasZValue(targetFC);
                 fieldMapping.GetFieldIndex(sourceFC, targetFC);
                 cur = targetFC.Insert(true);    //使用游标
 
@@ -464,7 +464,7 @@ namespace IxriNex
                     // source geometry, so the target is expected to hold points.
                     IGeometry geometry = Geometry.Polygon.GetCenter(sourceFeature.Shape);
                     // The centre point is adjusted to the target's Z setting before assignment.
-                    DeBug.SameZ(ref geometry, sourceHasZ, target_HasZ);
+                    DeBug.SameZ(ref geometry, sourceHasZ, targetHasZ);
 
                     targetFeatureBuffer.Shape = geometry;
 

@@ -54,8 +54,8 @@ namespace IxriNex
                         if (pDataset.Name == System.IO.Path.GetFileNameWithoutExtension(featureclassname))
                         {
                             // The matched dataset is returned without release, so the caller owns
-                            // it. Every non-matching dataset is released on line 58 before the
-                            // next iteration.
+                            // it. Every non-matching dataset is released below before the next
+                            // iteration.
                             pFClass = pDataset as IFeatureClass;
                             break;
                         }
@@ -385,7 +385,7 @@ namespace IxriNex
 
                 #region 空间参照
                 // The template's spatial reference is also used for a newly created feature
-                // dataset on line 380. An existing dataset keeps its own.
+                // dataset. An existing dataset keeps its own.
                 ISpatialReference spatialReference = SpatialReference.GetSpatialReference(sourceFc);
                 #endregion
 
@@ -424,7 +424,8 @@ namespace IxriNex
                     if (featureType == esriFeatureType.esriFTAnnotation)
                     {
                         // For annotation output, the reference scale and units are copied from the
-                        // template, which must itself be an annotation class (see line 513).
+                        // template, which must itself be an annotation class (see
+                        // GetAnnotationReferenceScaleAndUnits).
                         GetAnnotationReferenceScaleAndUnits(sourceFc, out double referenceScale, out esriUnits referenceScaleUnits);
                         featureClass = CreateStandardAnnotationClass(pFeatureWorkspace, featureclassname, spatialReference, referenceScale, referenceScaleUnits, "", featureDataset);
                     }
@@ -446,8 +447,6 @@ namespace IxriNex
                         featureClass = pFeatureWorkspace.CreateFeatureClass(featureclassname, fields, null, null, featureType, shapeFieldName, "");
                     }
                 }
-
-                IGeoDataset geoDataset = featureClass as IGeoDataset;
 
                 if (pFeatureWorkspace != null && Marshal.IsComObject(pFeatureWorkspace)) Marshal.ReleaseComObject(pFeatureWorkspace);
                 #endregion
@@ -516,9 +515,8 @@ namespace IxriNex
 
             /*4.其他属性*/
             //添加标注层空间  IAnnotateLayerPropertiesCollection 注释层空间集合类
-            IAnnotateLayerProperties annoProps1 = pAnnotateLayerProperties;
             IAnnotateLayerPropertiesCollection annoLayerPropsCollection = new AnnotateLayerPropertiesCollectionClass();
-            annoLayerPropsCollection.Add(annoProps1);
+            annoLayerPropsCollection.Add(pAnnotateLayerProperties);
 
             //创建图形缩放属性
             IGraphicsLayerScale graphicsLayerScale = new GraphicsLayerScaleClass();
@@ -534,8 +532,8 @@ namespace IxriNex
             //获取注释类对象的类类的对象描述。 
             IFields pfids = (featureClassDescription as IObjectClassDescription).RequiredFields;
             //返回 IField 类接口中给定名称的字段的索引值
-            int idxoid = pfids.FindField(pclsdes.ShapeFieldName);
-            IField pfild = pfids.Field[idxoid];
+            int shapeFieldIndex = pfids.FindField(pclsdes.ShapeFieldName);
+            IField pfild = pfids.Field[shapeFieldIndex];
             //标记图层的几何体定义
             IGeometryDef pgdef = pfild.GeometryDef;
             IGeometryDefEdit pgdefedit = (IGeometryDefEdit)pgdef;

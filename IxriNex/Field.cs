@@ -394,10 +394,10 @@ namespace IxriNex
 
                 // The index is looked up again because deleting and adding can move the field; the
                 // old index cannot be reused.
-                int index1 = table.FindField(fieldName);
+                int newIndex = table.FindField(fieldName);
 
                 msg = "新建字段成功。";
-                return index1;
+                return newIndex;
             }
             catch (Exception ex)
             {
@@ -432,10 +432,10 @@ namespace IxriNex
 
                 table.AddField(field);
 
-                int index1 = table.FindField(fieldName);
+                int newIndex = table.FindField(fieldName);
 
                 msg = "新建字段成功。";
-                return index1;
+                return newIndex;
             }
             catch (Exception ex)
             {
@@ -469,10 +469,10 @@ namespace IxriNex
 
                 table.AddField(field);
 
-                int index1 = table.FindField(fieldName);
+                int newIndex = table.FindField(fieldName);
 
                 msg = "新建字段成功。";
-                return index1;
+                return newIndex;
             }
             catch (Exception ex)
             {
@@ -517,10 +517,10 @@ namespace IxriNex
 
                 table.AddField(field);
 
-                int index1 = table.FindField(fieldName);
+                int newIndex = table.FindField(fieldName);
 
                 msg = "新建字段成功。";
-                return index1;
+                return newIndex;
             }
             catch (Exception ex)
             {

@@ -55,16 +55,16 @@ namespace IxriNex
                     System.Collections.IEnumerator pEnumerator = pDataStatistics.UniqueValues;
 
                     //计算出唯一值
-                    long izhi = pDataStatistics.UniqueValueCount;
+                    long uniqueValueCount = pDataStatistics.UniqueValueCount;
                     pEnumerator.Reset();
                     while (pEnumerator.MoveNext())
                     {
-                        string cc = pEnumerator.Current.ToString();
+                        string uniqueValue = pEnumerator.Current.ToString();
                         // The same value found in two tables is kept once; the list keeps
                         // first-seen order across tables.
-                        if (!uniques.Contains(cc))
+                        if (!uniques.Contains(uniqueValue))
                         {
-                            uniques.Add(cc);
+                            uniques.Add(uniqueValue);
                         }
                     }
                     // The cursor and table are released every pass so each table's COM objects are

@@ -17,10 +17,10 @@ namespace IxriNex
         public static List<string> GetMapLayersName(IMap map)
         {
             List<string> layerNames = new List<string>();
-            // i holds the top-level layer count, taken once before the loop.
-            for (int i = map.LayerCount, count = 0; count < i; count++)
+            // The top-level layer count is taken once before the loop.
+            for (int layerCount = map.LayerCount, i = 0; i < layerCount; i++)
             {
-                ILayer pLayer = map.get_Layer(count);
+                ILayer pLayer = map.get_Layer(i);
                 layerNames.AddRange(GetMapGroupLayersName(pLayer));
             }
             return layerNames;
@@ -43,8 +43,8 @@ namespace IxriNex
                 ICompositeLayer pCompositeLayer = (ICompositeLayer)layer;
                 for (int j = 0; j < pCompositeLayer.Count; j++)
                 {
-                    ILayer pLayer1 = pCompositeLayer.get_Layer(j);
-                    layerNames.AddRange(GetMapGroupLayersName(pLayer1, groupName));
+                    ILayer childLayer = pCompositeLayer.get_Layer(j);
+                    layerNames.AddRange(GetMapGroupLayersName(childLayer, groupName));
                 }
             }
             else
@@ -65,9 +65,9 @@ namespace IxriNex
         public static List<ILayer> GetMapLayers(IMap map)
         {
             List<ILayer> layers = new List<ILayer>();
-            for (int i = map.LayerCount, count = 0; count < i; count++)
+            for (int layerCount = map.LayerCount, i = 0; i < layerCount; i++)
             {
-                ILayer pLayer = map.get_Layer(count);
+                ILayer pLayer = map.get_Layer(i);
                 layers.AddRange(GetMapGroupLayers(pLayer));
             }
             return layers;
@@ -88,8 +88,8 @@ namespace IxriNex
                 ICompositeLayer pCompositeLayer = (ICompositeLayer)layer;
                 for (int j = 0; j < pCompositeLayer.Count; j++)
                 {
-                    ILayer pLayer1 = pCompositeLayer.get_Layer(j);
-                    layers.AddRange(GetMapGroupLayers(pLayer1));
+                    ILayer childLayer = pCompositeLayer.get_Layer(j);
+                    layers.AddRange(GetMapGroupLayers(childLayer));
                 }
             }
             else

@@ -88,8 +88,8 @@ namespace IxriNex
         public static List<string> SortStr(List<string> strs, bool isrev)
         {
             if (strs == null) { return null; }
-            // The flag is inverted from its name: it ends true when the list is not all numeric.
-            bool isnum = true;
+            // True when the list is not all numeric, which chooses the text sort.
+            bool isText = true;
             List<double> numbers = new List<double>();
             try
             {
@@ -98,13 +98,13 @@ namespace IxriNex
                     numbers.Add(Convert.ToDouble(strs[i]));
                 }
                 // Reached only when every string converts, choosing the numeric sort.
-                isnum = false;
+                isText = false;
             }
             catch
             {
-                isnum = true;
+                isText = true;
             }
-            if (isnum)
+            if (isText)
             {
                 // Text sorting changes the caller's list in place and returns that same list.
                 strs.Sort();

@@ -3,7 +3,6 @@ using ESRI.ArcGIS.Geodatabase;
 using System;
 using System.IO;
 using System.Linq;
-using IxriNex;
 
 namespace IxriNex
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using ESRI.ArcGIS.Geometry;
-using IxriNex;
 
 namespace IxriNex
 {
@@ -51,7 +50,7 @@ namespace IxriNex
                 pEnumerator.Reset();
                 while (pEnumerator.MoveNext())
                 {
-                    string uniqueValues_Item = pEnumerator.Current.ToString();
+                    string uniqueValue = pEnumerator.Current.ToString();
                     switch (pFieldType)
                     {
                         case esriFieldType.esriFieldTypeString:
@@ -59,12 +58,12 @@ namespace IxriNex
                             // String and date values are quoted and embedded single quotes are
                             // doubled: O'Neil becomes 'O''Neil'. Date text uses the format from
                             // ToString, whatever it happens to be.
-                            uniqueValues_Item = string.Format("'{0}'", uniqueValues_Item.Replace("'", "''"));
+                            uniqueValue = string.Format("'{0}'", uniqueValue.Replace("'", "''"));
                             break;
                         default:
                             break;
                     }
-                    string clause = FieldName + " = " + uniqueValues_Item;
+                    string clause = FieldName + " = " + uniqueValue;
                     if (!whereclauseList.Contains(clause))
                     {
                         whereclauseList.Add(clause);
@@ -86,12 +85,12 @@ namespace IxriNex
         /// <returns></returns>
         public static string GetWhereClause(string fieldName, string value, string match = "=", esriFieldType fieldType = esriFieldType.esriFieldTypeString)
         {
-            string va = match == "like" ? "%" : "";
+            string wildcard = match == "like" ? "%" : "";
             switch (fieldType)
             {
                 case esriFieldType.esriFieldTypeString:
                 case esriFieldType.esriFieldTypeDate:
-                    return string.Format("{0} {1} '{2}{3}{2}'", fieldName, match, va, value?.Replace("'", "''"));
+                    return string.Format("{0} {1} '{2}{3}{2}'", fieldName, match, wildcard, value?.Replace("'", "''"));
                 case esriFieldType.esriFieldTypeSingle:
                 case esriFieldType.esriFieldTypeDouble:
                 case esriFieldType.esriFieldTypeInteger:
@@ -183,17 +182,17 @@ namespace IxriNex
         /// <returns></returns>
         public static string GetNotNullWhereClause(List<string> fieldNames)
         {
-            List<string> whereClasues = new List<string>();
+            List<string> whereClauses = new List<string>();
             foreach (string fieldName in fieldNames)
             {
-                string whereClasue = GetNotNullWhereClause(fieldName);
-                if (!string.IsNullOrEmpty(whereClasue))
+                string whereClause = GetNotNullWhereClause(fieldName);
+                if (!string.IsNullOrEmpty(whereClause))
                 {
-                    whereClasues.Add(whereClasue);
+                    whereClauses.Add(whereClause);
                 }
             }
             //多条件的连接符为and
-            return string.Join(" AND ", whereClasues);
+            return string.Join(" AND ", whereClauses);
         }
         public static string GetNotNullWhereClause(string fieldName)
         {

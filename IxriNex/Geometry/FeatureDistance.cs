@@ -44,25 +44,25 @@ namespace IxriNex.Geometry
                 return null;
 
             int count = 0;
-            double minius = 0;
+            double radius = 0;
             int i = 0;
 
             // -1 marks that no feature has been hit yet.
             int minOID = -1;
 
-            // Each pass searches the whole buffer of radius minius around the point (minius + 100
-            // only bounds Buff's retries when buffering fails). minius runs 0, 10, 20, 40, 80, so
+            // Each pass searches the whole buffer of radius radius around the point (radius + 100
+            // only bounds Buff's retries when buffering fails). radius runs 0, 10, 20, 40, 80, so
             // every feature nearer than the radius is hit. The loop stops at the first pass that
             // returns any feature, and the minimum is taken over that pass's hits.
             while (count == 0 && i < 100)
             {
                 i++;
-                var filter1 = WhereClause.CreatSpatialFilter(DeBug.Buff(searchPoint, minius, minius + 100), esriSpatialRelEnum.esriSpatialRelIntersects, whereClause);
-                count = featureClass.FeatureCount(filter1);
+                var spatialFilter = WhereClause.CreatSpatialFilter(DeBug.Buff(searchPoint, radius, radius + 100), esriSpatialRelEnum.esriSpatialRelIntersects, whereClause);
+                count = featureClass.FeatureCount(spatialFilter);
                 if (count > 0)
                 {
                     // 遍历空间结果集
-                    foreach (var feature in Feature.FeaturesLoop(featureClass, filter1, true))
+                    foreach (var feature in Feature.FeaturesLoop(featureClass, spatialFilter, true))
                     {
                         double dis = GetDistance(searchPoint, feature.Shape);
                         if (dis < minDis)
@@ -73,7 +73,7 @@ namespace IxriNex.Geometry
                     }
                 }
                 // 增加缓冲区大小
-                minius = minius == 0 ? 10 : minius * 2;
+                radius = radius == 0 ? 10 : radius * 2;
             }
 
             // 如果需要查询最近的点要素，可以使用以下代码
@@ -81,11 +81,11 @@ namespace IxriNex.Geometry
             if (minOID == -1)
                 return null;
 
-            var tfeature = featureClass.GetFeature(minOID);
+            var nearestFeature = featureClass.GetFeature(minOID);
 
-            nearestPoint = GetNearestPoint(searchPoint, tfeature.Shape);
+            nearestPoint = GetNearestPoint(searchPoint, nearestFeature.Shape);
             // The feature is released only after its shape has been used for the nearest point.
-            if (tfeature != null && System.Runtime.InteropServices.Marshal.IsComObject(tfeature)) System.Runtime.InteropServices.Marshal.ReleaseComObject(tfeature);
+            if (nearestFeature != null && System.Runtime.InteropServices.Marshal.IsComObject(nearestFeature)) System.Runtime.InteropServices.Marshal.ReleaseComObject(nearestFeature);
 
             return nearestPoint;
         }
@@ -111,18 +111,18 @@ namespace IxriNex.Geometry
             }
 
             int count = 0;
-            double minius = 0;
+            double radius = 0;
             int i = 0;
 
             while (count == 0 && i < 100)
             {
                 i++;
-                var filter1 = WhereClause.CreatSpatialFilter(DeBug.Buff(featureGeo, minius, minius + 100), esriSpatialRelEnum.esriSpatialRelIntersects, WhereClause.CombineWhereClause(whereClause, WhereClause.GetNotNullWhereClause(fieldNames), "AND"));
-                count = featureClass.FeatureCount(filter1);
+                var spatialFilter = WhereClause.CreatSpatialFilter(DeBug.Buff(featureGeo, radius, radius + 100), esriSpatialRelEnum.esriSpatialRelIntersects, WhereClause.CombineWhereClause(whereClause, WhereClause.GetNotNullWhereClause(fieldNames), "AND"));
+                count = featureClass.FeatureCount(spatialFilter);
                 if (count > 0)
                 {
                     // 遍历空间结果集
-                    foreach (var feature in Feature.FeaturesLoop(featureClass, filter1, true))
+                    foreach (var feature in Feature.FeaturesLoop(featureClass, spatialFilter, true))
                     {
                         double dis = GetDistance(featureGeo, feature.Shape);
                         if (dis < minDis)
@@ -139,7 +139,7 @@ namespace IxriNex.Geometry
                     }
                 }
                 // 增加缓冲区大小
-                minius = minius == 0 ? 10 : minius * 2;
+                radius = radius == 0 ? 10 : radius * 2;
             }
 
             if (count == 0)
@@ -166,18 +166,18 @@ namespace IxriNex.Geometry
                 return -1;
 
             int count = 0;
-            double minius = 0;
+            double radius = 0;
             int i = 0;
 
             while (count == 0 && i < 100)
             {
                 i++;
-                var filter1 = WhereClause.CreatSpatialFilter(DeBug.Buff(featureGeo, minius, minius + 100), esriSpatialRelEnum.esriSpatialRelIntersects, WhereClause.CombineWhereClause(whereClause, WhereClause.GetNotNullWhereClause(fieldName), "AND"));
-                count = featureClass.FeatureCount(filter1);
+                var spatialFilter = WhereClause.CreatSpatialFilter(DeBug.Buff(featureGeo, radius, radius + 100), esriSpatialRelEnum.esriSpatialRelIntersects, WhereClause.CombineWhereClause(whereClause, WhereClause.GetNotNullWhereClause(fieldName), "AND"));
+                count = featureClass.FeatureCount(spatialFilter);
                 if (count > 0)
                 {
                     // 遍历空间结果集
-                    foreach (var feature in Feature.FeaturesLoop(featureClass, filter1, true))
+                    foreach (var feature in Feature.FeaturesLoop(featureClass, spatialFilter, true))
                     {
                         double dis = GetDistance(featureGeo, feature.Shape);
                         if (dis < minDis)
@@ -189,7 +189,7 @@ namespace IxriNex.Geometry
                     }
                 }
                 // 增加缓冲区大小
-                minius = minius == 0 ? 10 : minius * 2;
+                radius = radius == 0 ? 10 : radius * 2;
             }
 
             if (count == 0)

@@ -25,7 +25,7 @@ namespace IxriNex.Geometry
         {
             // Erasing works on a clone. After the loop it holds the part of featureGeo not covered
             // by any counted feature.
-            var erareGeo = (featureGeo as IClone).Clone() as IGeometry;
+            var erasedGeo = (featureGeo as IClone).Clone() as IGeometry;
             var result = new Dictionary<List<object>, double>();
             ISpatialFilter filter = WhereClause.CreatSpatialFilter(featureGeo, esriSpatialRelEnum.esriSpatialRelIntersects, whereClause);
 
@@ -58,19 +58,19 @@ namespace IxriNex.Geometry
 
                     // 擦除
                     if (returnNoInterset)
-                        Polygon.Erase(erareGeo, feature.Shape, out erareGeo);
+                        Polygon.Erase(erasedGeo, feature.Shape, out erasedGeo);
                 }
             }
             //返回未相交的面积
-            if (returnNoInterset && !erareGeo.IsEmpty)
+            if (returnNoInterset && !erasedGeo.IsEmpty)
             {
-                var erArea = (erareGeo as IArea).Area;
+                var erasedArea = (erasedGeo as IArea).Area;
                 // A dictionary takes no null key: the uncovered area counts as no attribute value,
                 // DBNull.Value for every field.
                 var noValues = fieldNames.Select(n => (object)DBNull.Value).ToList();
                 noValues = result.Keys.FirstOrDefault(k => k.SequenceEqual(noValues)) ?? noValues;
-                if (erArea > 0)
-                    result[noValues] = (result.ContainsKey(noValues) ? result[noValues] : 0) + erArea;
+                if (erasedArea > 0)
+                    result[noValues] = (result.ContainsKey(noValues) ? result[noValues] : 0) + erasedArea;
             }
             return result;
         }
@@ -85,7 +85,7 @@ namespace IxriNex.Geometry
         /// <returns></returns>
         public static Dictionary<object, double> GetIntersetValue(IGeometry featureGeo, IFeatureClass featureClass, string fieldName, string whereClause = "", bool returnNoInterset = false)
         {
-            var erareGeo = (featureGeo as IClone).Clone() as IGeometry;
+            var erasedGeo = (featureGeo as IClone).Clone() as IGeometry;
             var result = new Dictionary<object, double>();
             ISpatialFilter filter = WhereClause.CreatSpatialFilter(featureGeo, esriSpatialRelEnum.esriSpatialRelIntersects, whereClause);
 
@@ -106,16 +106,16 @@ namespace IxriNex.Geometry
                     }
                     // 擦除
                     if (returnNoInterset)
-                        Polygon.Erase(erareGeo, feature.Shape, out erareGeo);
+                        Polygon.Erase(erasedGeo, feature.Shape, out erasedGeo);
                 }
             }
             //返回未相交的面积
-            if (returnNoInterset && !erareGeo.IsEmpty)
+            if (returnNoInterset && !erasedGeo.IsEmpty)
             {
-                var erArea = (erareGeo as IArea).Area;
+                var erasedArea = (erasedGeo as IArea).Area;
                 // A dictionary takes no null key: the uncovered area counts as no attribute value.
-                if (erArea > 0)
-                    result[DBNull.Value] = (result.ContainsKey(DBNull.Value) ? result[DBNull.Value] : 0) + erArea;
+                if (erasedArea > 0)
+                    result[DBNull.Value] = (result.ContainsKey(DBNull.Value) ? result[DBNull.Value] : 0) + erasedArea;
             }
 
             return result;

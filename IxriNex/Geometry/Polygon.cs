@@ -27,15 +27,15 @@ namespace IxriNex.Geometry
         public static IPolygon CreatPolygonByPoints(IPointCollection pointCollection)
         {
             IPolygon polygon = new PolygonClass();
-            IPointCollection pointCollection1 = polygon as IPointCollection;
-            pointCollection1.AddPointCollection(pointCollection);
+            IPointCollection polygonPoints = polygon as IPointCollection;
+            polygonPoints.AddPointCollection(pointCollection);
             // Closes the ring by repeating the first point when the first and last points differ.
             // The comparison is exact, so nearly equal ends still get a closing point. The
             // collection needs at least one point.
             if (pointCollection.Point[0].X != pointCollection.Point[pointCollection.PointCount - 1].X
                 || pointCollection.Point[0].Y != pointCollection.Point[pointCollection.PointCount - 1].Y)
             {
-                pointCollection1.AddPoint(pointCollection.Point[0]);
+                polygonPoints.AddPoint(pointCollection.Point[0]);
             }
             return polygon;
         }
@@ -60,8 +60,8 @@ namespace IxriNex.Geometry
         /// <returns></returns>
         public static double Intersection(IGeometry geometry1, IGeometry geometry2, out IGeometry intersection)
         {
-            var ITopologicalOperator1 = geometry1 as ITopologicalOperator2;
-            intersection = ITopologicalOperator1.Intersect(geometry2, esriGeometryDimension.esriGeometry2Dimension);
+            var topologicalOperator = geometry1 as ITopologicalOperator2;
+            intersection = topologicalOperator.Intersect(geometry2, esriGeometryDimension.esriGeometry2Dimension);
             return (intersection as IArea).Area;
         }
 
@@ -74,10 +74,10 @@ namespace IxriNex.Geometry
         public static double Erase(IGeometry geometry1, IGeometry geometry2, out IGeometry Erase)
         {
             //使用ITopologicalOperator接口完成面要的相减运算
-            var ITopologicalOperator1 = geometry1 as ITopologicalOperator;
+            var topologicalOperator = geometry1 as ITopologicalOperator;
             // Returns the area of what remains of geometry1 after removing geometry2, not the
             // removed area.
-            Erase = ITopologicalOperator1.Difference(geometry2);
+            Erase = topologicalOperator.Difference(geometry2);
             return (Erase as IArea).Area;
 
         }

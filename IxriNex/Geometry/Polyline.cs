@@ -17,10 +17,10 @@ namespace IxriNex.Geometry
         public static IPolyline CreatPolylineByPoints(IPointCollection pointCollection)
         {
             IPolyline polyline = new PolylineClass();
-            IPointCollection pointCollection1 = polyline as IPointCollection;
+            IPointCollection polylinePoints = polyline as IPointCollection;
 
             // Unlike CreatPolygonByPoints, the points are not closed into a ring.
-            pointCollection1.AddPointCollection(pointCollection);
+            polylinePoints.AddPointCollection(pointCollection);
 
             return polyline;
         }
@@ -31,7 +31,7 @@ namespace IxriNex.Geometry
             // Builds a single-segment polyline from the line.
             IPolyline polyline = new PolylineClass();
             (polyline as ISegmentCollection).AddSegment(pLine as ISegment);
-            return polyline as IPolyline;
+            return polyline;
         }
 
         public static ILine ExtendLine(ILine line, double x)
@@ -39,7 +39,7 @@ namespace IxriNex.Geometry
             ILine extendedLine = new LineClass();
 
             // Extends both ends by x along the line's direction, so the length grows by 2x; a
-            // negative x moves the ends inward. lineLength holds the direction angle in radians.
+            // negative x moves the ends inward.
             // Example: (0,0)-(3,4) with x = 5 gives cos 0.6 and sin 0.8, so the ends become
             // (-3,-4) and (6,8) and the length is 15. A zero-length line extends along +X, since
             // Atan2(0,0) is 0.
@@ -47,14 +47,14 @@ namespace IxriNex.Geometry
             IPoint toPoint = line.ToPoint;
 
             // 计算线段的方位角
-            double lineLength = Math.Atan2(toPoint.Y - fromPoint.Y, toPoint.X - fromPoint.X);
+            double lineAngle = Math.Atan2(toPoint.Y - fromPoint.Y, toPoint.X - fromPoint.X);
             // 计算延伸后的起点坐标
-            double extendedFromX = fromPoint.X - x * Math.Cos(lineLength);
-            double extendedFromY = fromPoint.Y - x * Math.Sin(lineLength);
+            double extendedFromX = fromPoint.X - x * Math.Cos(lineAngle);
+            double extendedFromY = fromPoint.Y - x * Math.Sin(lineAngle);
 
             // 计算延伸后的终点坐标
-            double extendedToX = toPoint.X + x * Math.Cos(lineLength);
-            double extendedToY = toPoint.Y + x * Math.Sin(lineLength);
+            double extendedToX = toPoint.X + x * Math.Cos(lineAngle);
+            double extendedToY = toPoint.Y + x * Math.Sin(lineAngle);
 
             IPoint extendedFromPoint = new ESRI.ArcGIS.Geometry.PointClass
             {
