@@ -179,17 +179,16 @@ namespace BaseGeoDataOnline
             {
                 _state.IsLoading = true;
                 var ids = await MapDataLoader.RecordIdsAsync(PUBLIC.Params.featurePath);
-                // Clamps the current page to the new page count. (ids.Count + 99) / 100 is a
-                // ceiling division: 250 ids give 3 pages. With 0 ids it gives 0, and Math.Max
-                // still keeps page at 1.
-                var page = Math.Max(1, Math.Min(_state.RecordPage, (ids.Count + 99) / 100));
+                // Clamps the current page to the new page count, a ceiling division: 250 ids give
+                // 3 pages. With 0 ids it gives 0, and Math.Max still keeps page at 1.
+                var page = Math.Max(1, Math.Min(_state.RecordPage, (ids.Count + MapDataLoader.RecordPageSize - 1) / MapDataLoader.RecordPageSize));
                 if (id.HasValue)
                 {
                     var index = ids.IndexOf(id.Value);
                     // Moves to the page that holds the changed record, so it appears in the list
                     // and can be selected below. Index 250 gives page 250 / 100 + 1 = 3. A deleted
                     // or missing id (index -1) keeps the clamped page.
-                    if (index >= 0) page = index / 100 + 1;
+                    if (index >= 0) page = index / MapDataLoader.RecordPageSize + 1;
                 }
                 var data = await MapDataLoader.RecordPageAsync(PUBLIC.Params.featurePath, PUBLIC.Params.fieldName, ids, page, _referenceCost);
                 _recordIds = ids;
@@ -463,15 +462,15 @@ namespace BaseGeoDataOnline
 
         public static void Search(string keyword, string city, bool nearby, bool citySearch, double x, double y, double radius)
         {
-            var s = PUBLIC.Params.Workspace;
-            if (!s.CanSearch) return;
+            var state = PUBLIC.Params.Workspace;
+            if (!state.CanSearch) return;
             // Each request carries a new requestId, so replies from earlier searches can be told
             // apart from the current one.
-            s.ActiveSearchId++;
-            s.IsSearching = true; s.Status = "正在搜索：" + keyword;
+            state.ActiveSearchId++;
+            state.IsSearching = true; state.Status = "正在搜索：" + keyword;
             // The method code is 2 for nearby, 3 for a city search and 1 otherwise. Nearby takes
             // precedence over citySearch.
-            var request = new SearchPoiDto { method = nearby ? 2 : citySearch ? 3 : 1, keyWord = keyword, cityName = city, x = x, y = y, radius = radius, page = 1, isMulti = false, requestId = s.ActiveSearchId };
+            var request = new SearchPoiDto { method = nearby ? 2 : citySearch ? 3 : 1, keyWord = keyword, cityName = city, x = x, y = y, radius = radius, page = 1, isMulti = false, requestId = state.ActiveSearchId };
             ExecuteMap("searchPoi", JsonConvert.SerializeObject(request));
         }
 
@@ -514,8 +513,8 @@ namespace BaseGeoDataOnline
         {
             if (result == null || !result.HasLocation) return;
             // Position takes latitude first, so y comes before x.
-            var geometry = new GeoJSON.Net.Geometry.Position(result.y坐标, result.x坐标);
-            ExecuteMap("setViewByGeoJson", BaseGeoDataOnline.BLL.FCtoGeoJsonBLL.CreateGeoJsonFromPosition(geometry, null));
+            var position = new GeoJSON.Net.Geometry.Position(result.y坐标, result.x坐标);
+            ExecuteMap("setViewByGeoJson", BaseGeoDataOnline.BLL.FCtoGeoJsonBLL.CreateGeoJsonFromPosition(position, null));
         }
         public void RecordSearchResult(ShowPoiDto result)
         {

@@ -123,8 +123,8 @@ namespace BaseGeoDataOnline.BLL
             // stored as "name", so it must be a valid field index of the feature's class.
             if (fieldIndex == -1)
             {
-                Feature feature1 = new Feature(CreateGeometryObjectFromEsriGeometry(feature.Shape));
-                return feature1;
+                Feature jsonFeature = new Feature(CreateGeometryObjectFromEsriGeometry(feature.Shape));
+                return jsonFeature;
             }
             else
             {
@@ -133,8 +133,8 @@ namespace BaseGeoDataOnline.BLL
                         {
                             { "name", fieldValue},
                         };
-                Feature feature1 = new Feature(CreateGeometryObjectFromEsriGeometry(feature.Shape), properties);
-                return feature1;
+                Feature jsonFeature = new Feature(CreateGeometryObjectFromEsriGeometry(feature.Shape), properties);
+                return jsonFeature;
             }
         }
         /// <summary>
@@ -261,9 +261,8 @@ namespace BaseGeoDataOnline.BLL
                     // then converted from WGS84 to BD-09. The same two-step pipeline is used
                     // everywhere in this class.
                     Position position = new Position(point.Y, point.X);
-                    Point point2 = new Point(TransProjectHelper2.Wgs84_To_bd09(TransProjectHelper2.ProjectedToGeographic(spatialReference, position)));
-                    point2.ToString();
-                    return point2;
+                    Point jsonPoint = new Point(TransProjectHelper.Wgs84_To_bd09(TransProjectHelper.ProjectedToGeographic(spatialReference, position)));
+                    return jsonPoint;
                 }
             }
             if (pPointCollection.PointCount > 0)
@@ -273,9 +272,8 @@ namespace BaseGeoDataOnline.BLL
                 if (pPointCollection.PointCount == 1)
                 {
                     Position position = new Position(pPointCollection.Point[0].Y, pPointCollection.Point[0].X);
-                    Point point2 = new Point(TransProjectHelper2.Wgs84_To_bd09(TransProjectHelper2.ProjectedToGeographic(spatialReference, position)));
-                    point2.ToString();
-                    return point2;
+                    Point jsonPoint = new Point(TransProjectHelper.Wgs84_To_bd09(TransProjectHelper.ProjectedToGeographic(spatialReference, position)));
+                    return jsonPoint;
                 }
                 else
                 {
@@ -283,11 +281,10 @@ namespace BaseGeoDataOnline.BLL
                     for (int i = 0; i < pPointCollection.PointCount; i++)
                     {
                         Position position = new Position(pPointCollection.Point[i].Y, pPointCollection.Point[i].X);
-                        Point point2 = new Point(TransProjectHelper2.Wgs84_To_bd09(TransProjectHelper2.ProjectedToGeographic(spatialReference, position)));
-                        points.Add(point2);
+                        Point jsonPoint = new Point(TransProjectHelper.Wgs84_To_bd09(TransProjectHelper.ProjectedToGeographic(spatialReference, position)));
+                        points.Add(jsonPoint);
                     }
                     MultiPoint multiPoint = new MultiPoint(points);
-                    multiPoint.ToString();
                     return multiPoint;
                 }
             }
@@ -322,12 +319,12 @@ namespace BaseGeoDataOnline.BLL
                         List<IPosition> points = new List<IPosition>();
                         IPoint point1 = segmentCollection.get_Segment(0).FromPoint;
                         Position position = new Position(point1.Y, point1.X);
-                        IPosition position123 = TransProjectHelper2.Wgs84_To_bd09(TransProjectHelper2.ProjectedToGeographic(spatialReference, position));
-                        points.Add(position123);
+                        IPosition fromPosition = TransProjectHelper.Wgs84_To_bd09(TransProjectHelper.ProjectedToGeographic(spatialReference, position));
+                        points.Add(fromPosition);
                         IPoint point2 = segmentCollection.get_Segment(0).ToPoint;
                         Position position1 = new Position(point2.Y, point2.X);
-                        IPosition searvhPosition = TransProjectHelper2.Wgs84_To_bd09(TransProjectHelper2.ProjectedToGeographic(spatialReference, position1));
-                        points.Add(searvhPosition);
+                        IPosition toPosition = TransProjectHelper.Wgs84_To_bd09(TransProjectHelper.ProjectedToGeographic(spatialReference, position1));
+                        points.Add(toPosition);
                         LineString lineString = new LineString(points);
                         return lineString;
                     }
@@ -342,14 +339,14 @@ namespace BaseGeoDataOnline.BLL
                             ISegment segment = segmentCollection.get_Segment(j);
                             IPoint point1 = segment.FromPoint;
                             Position position = new Position(point1.Y, point1.X);
-                            IPosition position123 = TransProjectHelper2.Wgs84_To_bd09(TransProjectHelper2.ProjectedToGeographic(spatialReference, position));
-                            points.Add(position123);
+                            IPosition fromPosition = TransProjectHelper.Wgs84_To_bd09(TransProjectHelper.ProjectedToGeographic(spatialReference, position));
+                            points.Add(fromPosition);
                             if (j == segmentCollection.SegmentCount - 1)
                             {
                                 IPoint point2 = segment.ToPoint;
                                 Position position1 = new Position(point2.Y, point2.X);
-                                IPosition searvhPosition = TransProjectHelper2.Wgs84_To_bd09(TransProjectHelper2.ProjectedToGeographic(spatialReference, position1));
-                                points.Add(searvhPosition);
+                                IPosition toPosition = TransProjectHelper.Wgs84_To_bd09(TransProjectHelper.ProjectedToGeographic(spatialReference, position1));
+                                points.Add(toPosition);
                             }
                         }
                         LineString lineString = new LineString(points);
@@ -358,48 +355,48 @@ namespace BaseGeoDataOnline.BLL
                 }
                 else
                 {
-                    List<LineString> points = new List<LineString>();
+                    List<LineString> lineStrings = new List<LineString>();
                     for (int k = 0; k < geometryCollection.GeometryCount; k++)
                     {
                         IGeometry geometry = geometryCollection.get_Geometry(k);
                         ISegmentCollection segmentCollection = geometry as ISegmentCollection;
                         if (segmentCollection.SegmentCount == 1)
                         {
-                            List<IPosition> points1 = new List<IPosition>();
+                            List<IPosition> partPoints = new List<IPosition>();
                             IPoint point1 = segmentCollection.get_Segment(0).FromPoint;
                             Position position = new Position(point1.Y, point1.X);
-                            IPosition position123 = TransProjectHelper2.Wgs84_To_bd09(TransProjectHelper2.ProjectedToGeographic(spatialReference, position));
-                            points1.Add(position123);
+                            IPosition fromPosition = TransProjectHelper.Wgs84_To_bd09(TransProjectHelper.ProjectedToGeographic(spatialReference, position));
+                            partPoints.Add(fromPosition);
                             IPoint point2 = segmentCollection.get_Segment(0).ToPoint;
                             Position position1 = new Position(point2.Y, point2.X);
-                            IPosition searvhPosition = TransProjectHelper2.Wgs84_To_bd09(TransProjectHelper2.ProjectedToGeographic(spatialReference, position1));
-                            points1.Add(searvhPosition);
-                            LineString lineString = new LineString(points1);
-                            points.Add(lineString);
+                            IPosition toPosition = TransProjectHelper.Wgs84_To_bd09(TransProjectHelper.ProjectedToGeographic(spatialReference, position1));
+                            partPoints.Add(toPosition);
+                            LineString lineString = new LineString(partPoints);
+                            lineStrings.Add(lineString);
                         }
                         else
                         {
-                            List<IPosition> points1 = new List<IPosition>();
+                            List<IPosition> partPoints = new List<IPosition>();
                             for (int j = 0; j < segmentCollection.SegmentCount; j++)
                             {
                                 ISegment segment = segmentCollection.get_Segment(j);
                                 IPoint point1 = segment.FromPoint;
                                 Position position = new Position(point1.Y, point1.X);
-                                IPosition position123 = TransProjectHelper2.Wgs84_To_bd09(TransProjectHelper2.ProjectedToGeographic(spatialReference, position));
-                                points1.Add(position123);
+                                IPosition fromPosition = TransProjectHelper.Wgs84_To_bd09(TransProjectHelper.ProjectedToGeographic(spatialReference, position));
+                                partPoints.Add(fromPosition);
                                 if (j == segmentCollection.SegmentCount - 1)
                                 {
                                     IPoint point2 = segment.ToPoint;
                                     Position position1 = new Position(point2.Y, point2.X);
-                                    IPosition searvhPosition = TransProjectHelper2.Wgs84_To_bd09(TransProjectHelper2.ProjectedToGeographic(spatialReference, position1));
-                                    points1.Add(searvhPosition);
+                                    IPosition toPosition = TransProjectHelper.Wgs84_To_bd09(TransProjectHelper.ProjectedToGeographic(spatialReference, position1));
+                                    partPoints.Add(toPosition);
                                 }
                             }
-                            LineString lineString = new LineString(points1);
-                            points.Add(lineString);
+                            LineString lineString = new LineString(partPoints);
+                            lineStrings.Add(lineString);
                         }
                     }
-                    MultiLineString multiLineString = new MultiLineString(points);
+                    MultiLineString multiLineString = new MultiLineString(lineStrings);
                     return multiLineString;
                 }
             }
@@ -415,28 +412,28 @@ namespace BaseGeoDataOnline.BLL
         public static List<IPosition> GetRing(IGeometry pGeometry)
         {
             ISpatialReference spatialReference = pGeometry.SpatialReference;
-            ISegmentCollection cs = pGeometry as ISegmentCollection;
+            ISegmentCollection segmentCollection = pGeometry as ISegmentCollection;
             // A single-segment ring returns null, and GetPolygon then builds a LineString from
             // that null. Otherwise the closing ToPoint is appended, so the first and last
             // positions match, as GeoJSON linear rings require.
-            if(cs.SegmentCount == 1)
+            if(segmentCollection.SegmentCount == 1)
             {
                 return null;
             }
             List<IPosition> points = new List<IPosition>();
-            for (int i = 0; i < cs.SegmentCount; i++)
+            for (int i = 0; i < segmentCollection.SegmentCount; i++)
             {
-                ISegment segment = cs.Segment[i];
+                ISegment segment = segmentCollection.Segment[i];
                 IPoint point1 = segment.FromPoint;
                 Position position = new Position(point1.Y, point1.X);
-                IPosition position123 = TransProjectHelper2.Wgs84_To_bd09(TransProjectHelper2.ProjectedToGeographic(spatialReference, position));
-                points.Add(position123);
-                if (i == cs.SegmentCount - 1)
+                IPosition fromPosition = TransProjectHelper.Wgs84_To_bd09(TransProjectHelper.ProjectedToGeographic(spatialReference, position));
+                points.Add(fromPosition);
+                if (i == segmentCollection.SegmentCount - 1)
                 {
                     IPoint point2 = segment.ToPoint;
                     Position position1 = new Position(point2.Y, point2.X);
-                    IPosition searvhPosition = TransProjectHelper2.Wgs84_To_bd09(TransProjectHelper2.ProjectedToGeographic(spatialReference, position1));
-                    points.Add(searvhPosition);
+                    IPosition toPosition = TransProjectHelper.Wgs84_To_bd09(TransProjectHelper.ProjectedToGeographic(spatialReference, position1));
+                    points.Add(toPosition);
                 }
             }
             return points;
@@ -461,17 +458,17 @@ namespace BaseGeoDataOnline.BLL
                 while (aRing != null)
                 {
                     List<LineString> lineStrings = new List<LineString>();
-                    List<IPosition> pointss = GetRing(aRing);
-                    LineString lineString = new LineString(pointss);
+                    List<IPosition> ringPositions = GetRing(aRing);
+                    LineString lineString = new LineString(ringPositions);
                     lineStrings.Add(lineString);
                     IEnumGeometry enumInteriorRing = pPolygon.get_InteriorRingBag(aRing) as IEnumGeometry;
                     enumInteriorRing.Reset();
                     IRing aInteriorRing = enumInteriorRing.Next() as IRing;
                     while (aInteriorRing != null)
                     {
-                        List<IPosition> pointss1 = GetRing(aInteriorRing);
-                        LineString lineString1 = new LineString(pointss1);
-                        lineStrings.Add(lineString1);
+                        List<IPosition> holePositions = GetRing(aInteriorRing);
+                        LineString holeLineString = new LineString(holePositions);
+                        lineStrings.Add(holeLineString);
                         aInteriorRing = enumInteriorRing.Next() as IRing;
                     }
                     Polygon polygon = new Polygon(lineStrings);
@@ -509,14 +506,14 @@ namespace BaseGeoDataOnline.BLL
             // point collection. It throws if the geometry is not an IPointCollection.
             ISpatialReference spatialReference = pGeometry.SpatialReference;
             IPointCollection pPointCollection = pGeometry as IPointCollection;
-            List<IPosition> searvhPositions = new List<IPosition>();
+            List<IPosition> positions = new List<IPosition>();
             for (int i = 0; i < pPointCollection.PointCount; i++)
             {
                 Position position = new Position(pPointCollection.Point[i].Y, pPointCollection.Point[i].X);
-                IPosition searvhPosition = TransProjectHelper2.Wgs84_To_bd09(TransProjectHelper2.ProjectedToGeographic(spatialReference, position));
-                searvhPositions.Add(searvhPosition);
+                IPosition bdPosition = TransProjectHelper.Wgs84_To_bd09(TransProjectHelper.ProjectedToGeographic(spatialReference, position));
+                positions.Add(bdPosition);
             }
-            return searvhPositions;
+            return positions;
         }
     }
 }

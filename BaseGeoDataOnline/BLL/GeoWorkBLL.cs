@@ -18,8 +18,7 @@ namespace BaseGeoDataOnline.BLL
         /// </summary>
         public static esriGeometryType GetFeatureClassType(string featurepath)
         {
-            var esriGeometryType = IxriNex.FeatureClass.GetFeatureClassGeoType(featurepath)[0];
-            return esriGeometryType;
+            return IxriNex.FeatureClass.GetFeatureClassGeoType(featurepath)[0];
         }
 
         /// <summary>
@@ -64,7 +63,7 @@ namespace BaseGeoDataOnline.BLL
             // Only coordinate systems based on geographic code 4490 or 4326 pass. A projected
             // system is judged by its underlying geographic system, and a system with no spatial
             // reference fails. sR is still returned when the method returns false.
-            if (sR as IProjectedCoordinateSystem is IProjectedCoordinateSystem projectSR)
+            if (sR is IProjectedCoordinateSystem projectSR)
             {
                 if (projectSR.GeographicCoordinateSystem.FactoryCode != 4490 && projectSR.GeographicCoordinateSystem.FactoryCode != 4326)
                 {
@@ -84,8 +83,8 @@ namespace BaseGeoDataOnline.BLL
             ITable table = GetTableByPath(dataPath, out string datatype);
             List<string> list = new List<string>();
             IFields fields = table.Fields;
-            int num = fields.FieldCount;
-            for (int i = 0; i < num; i++)
+            int fieldCount = fields.FieldCount;
+            for (int i = 0; i < fieldCount; i++)
             {
                 IField field = fields.get_Field(i);
                 list.Add(field.Name);
@@ -113,9 +112,9 @@ namespace BaseGeoDataOnline.BLL
         public static int GetFeatureCount(string featurepath)
         {
             IFeatureClass featureClass = GetFeatureClassByPath(featurepath, out string type);
-            int num = featureClass.FeatureCount(null);
+            int count = featureClass.FeatureCount(null);
             if (featureClass != null && Marshal.IsComObject(featureClass)) Marshal.ReleaseComObject(featureClass);
-            return num;
+            return count;
         }
 
         /// <summary>
@@ -124,7 +123,7 @@ namespace BaseGeoDataOnline.BLL
         public static bool CheckIsExistFeatureClass(string path)
         {
             IFeatureClass featureClass = GetFeatureClassByPath(path, out string type);
-            bool b = featureClass != null;
+            bool exists = featureClass != null;
             try
             {
                 if (featureClass != null && Marshal.IsComObject(featureClass)) Marshal.ReleaseComObject(featureClass);
@@ -132,7 +131,7 @@ namespace BaseGeoDataOnline.BLL
             catch
             {
             }
-            return b;
+            return exists;
         }
 
         public static bool CheckIsExistEditableStringField(string path, string fieldName)
@@ -147,8 +146,8 @@ namespace BaseGeoDataOnline.BLL
             ITable table = GetTableByPath(dataPath, out string datatype);
             List<string> list = new List<string>();
             IFields fields = table.Fields;
-            int num = fields.FieldCount;
-            for (int i = 0; i < num; i++)
+            int fieldCount = fields.FieldCount;
+            for (int i = 0; i < fieldCount; i++)
             {
                 IField field = fields.get_Field(i);
                 if (field.Editable && field.Type == esriFieldType.esriFieldTypeString)
@@ -166,8 +165,8 @@ namespace BaseGeoDataOnline.BLL
             ITable table = GetTableByPath(dataPath, out string datatype);
             List<string> list = new List<string>();
             IFields fields = table.Fields;
-            int num = fields.FieldCount;
-            for (int i = 0; i < num; i++)
+            int fieldCount = fields.FieldCount;
+            for (int i = 0; i < fieldCount; i++)
             {
                 IField field = fields.get_Field(i);
                 // Every editable non-geometry field is returned, whatever its type.
@@ -469,9 +468,9 @@ namespace BaseGeoDataOnline.BLL
 
             // An existing target makes this method return null with a message instead of
             // overwriting the target.
-            bool isCan = !CheckIsExistData(featurepath);
-            msg = isCan ? "" : "目标数据已存在。为保护原数据，请使用新的名称。";
-            if (isCan)
+            bool canCreate = !CheckIsExistData(featurepath);
+            msg = canCreate ? "" : "目标数据已存在。为保护原数据，请使用新的名称。";
+            if (canCreate)
             {
                 int type;
                 var workspace = GetWorkspaceByPath(workPath, out type);
@@ -533,11 +532,11 @@ namespace BaseGeoDataOnline.BLL
             {
                 ';'
             }, StringSplitOptions.RemoveEmptyEntries).ToList<string>();
-            foreach (string text in list)
+            foreach (string path in list)
             {
-                IFeatureClass featureClass = GeoWorkBLL.GetFeatureClassByPath(text);
-                ITable table = GeoWorkBLL.GetTableByPath(text);
-                bool flag = featureClass != null || table != null;
+                IFeatureClass featureClass = GeoWorkBLL.GetFeatureClassByPath(path);
+                ITable table = GeoWorkBLL.GetTableByPath(path);
+                bool exists = featureClass != null || table != null;
                 // One of the two handles is often null and is not released, so the existence test
                 // still runs.
                 try
@@ -548,7 +547,7 @@ namespace BaseGeoDataOnline.BLL
                 catch
                 {
                 }
-                if (!flag)
+                if (!exists)
                 {
                     return false;
                 }
@@ -846,7 +845,7 @@ namespace BaseGeoDataOnline.BLL
                 IWorkspaceFactory workspaceFactory = (IWorkspaceFactory)Activator.CreateInstance(workspaceFactoryType);
                 IWorkspace workspace = workspaceFactory.OpenFromFile(path, 0);
                 IFeatureWorkspace featureWorkspace = workspace as IFeatureWorkspace;
-                ITable featureClass = null;
+                ITable table = null;
                 if (!string.IsNullOrEmpty(datasetName))
                 {
                     IEnumDataset enumDataset = featureWorkspace.OpenFeatureDataset(datasetName).Subsets;
@@ -860,7 +859,7 @@ namespace BaseGeoDataOnline.BLL
                         {
                             if (dataset.Name == Path.GetFileNameWithoutExtension(fcName))
                             {
-                                featureClass = dataset as ITable;
+                                table = dataset as ITable;
                                 break;
                             }
                             else
@@ -873,10 +872,10 @@ namespace BaseGeoDataOnline.BLL
                 }
                 else
                 {
-                    featureClass = featureWorkspace.OpenTable(fcName);
+                    table = featureWorkspace.OpenTable(fcName);
                 }
                 if (workspace != null && Marshal.IsComObject(workspace)) Marshal.ReleaseComObject(workspace);
-                return featureClass;
+                return table;
             }
             catch
             {
@@ -897,7 +896,7 @@ namespace BaseGeoDataOnline.BLL
                 IWorkspaceFactory workspaceFactory = (IWorkspaceFactory)Activator.CreateInstance(workspaceFactoryType);
                 IWorkspace workspace = workspaceFactory.OpenFromFile(path, 0);
                 IFeatureWorkspace featureWorkspace = workspace as IFeatureWorkspace;
-                ITable featureClass = null;
+                ITable table = null;
                 if (!string.IsNullOrEmpty(datasetName))
                 {
                     IEnumDataset enumDataset = featureWorkspace.OpenFeatureDataset(datasetName).Subsets;
@@ -909,7 +908,7 @@ namespace BaseGeoDataOnline.BLL
                         {
                             if (dataset.Name == Path.GetFileNameWithoutExtension(fcName))
                             {
-                                featureClass = dataset as ITable;
+                                table = dataset as ITable;
                                 break;
                             }
                             else
@@ -922,11 +921,11 @@ namespace BaseGeoDataOnline.BLL
                 }
                 else
                 {
-                    featureClass = featureWorkspace.OpenTable(fcName);
+                    table = featureWorkspace.OpenTable(fcName);
                 }
 
                 if (workspace != null && Marshal.IsComObject(workspace)) Marshal.ReleaseComObject(workspace);
-                return featureClass;
+                return table;
             }
             catch
             {
@@ -1029,9 +1028,9 @@ namespace BaseGeoDataOnline.BLL
 
                 featureClass.AddField(ifield);
 
-                var index2 = featureClass.FindField(fieldName);
+                var newIndex = featureClass.FindField(fieldName);
                 msg = "新建字段成功。";
-                return index2;
+                return newIndex;
             }
             catch (Exception e)
             {

@@ -119,9 +119,9 @@ namespace BaseGeoDataOnline.BLL
                 // The workspace extension decides the path form: geodatabase workspaces hold the
                 // class by name, while any other workspace is treated as a folder of shapefiles
                 // and gets ".shp" appended.
-                string pathName = Path.GetExtension(dataset.Workspace.PathName);
+                string extension = Path.GetExtension(dataset.Workspace.PathName);
 
-                if (pathName.ToLower() == ".gdb" || pathName.ToLower() == ".mdb")
+                if (extension.ToLower() == ".gdb" || extension.ToLower() == ".mdb")
                 {
                     fullPath = dataset.Workspace.PathName + "\\" + dataset.Name;
                 }
@@ -149,17 +149,17 @@ namespace BaseGeoDataOnline.BLL
             {
                 IMap currentMap = ArcMap.Document.FocusMap;
 
-                IFeatureLayer pFLayer1 = new FeatureLayer() as IFeatureLayer;
+                IFeatureLayer featureLayer = new FeatureLayer() as IFeatureLayer;
 
                 // Any failure to open the class, including a null class reaching the AliasName
                 // read, lands in the catch and is reported through msg.
                 var fc = GeoWorkBLL.GetFeatureClassByPath(fcpath);
 
-                pFLayer1.FeatureClass = fc;
+                featureLayer.FeatureClass = fc;
 
-                pFLayer1.Name = fc.AliasName;
+                featureLayer.Name = fc.AliasName;
 
-                currentMap.AddLayer(pFLayer1);
+                currentMap.AddLayer(featureLayer);
 
                 msg = "加载图层成功";
 
@@ -179,13 +179,13 @@ namespace BaseGeoDataOnline.BLL
             {
                 IMap currentMap = ArcMap.Document.FocusMap;
 
-                IFeatureLayer pFLayer1 = new FeatureLayer() as IFeatureLayer;
+                IFeatureLayer featureLayer = new FeatureLayer() as IFeatureLayer;
 
-                pFLayer1.FeatureClass = pfc;
+                featureLayer.FeatureClass = pfc;
 
-                pFLayer1.Name = pfc.AliasName;
+                featureLayer.Name = pfc.AliasName;
 
-                currentMap.AddLayer(pFLayer1);
+                currentMap.AddLayer(featureLayer);
 
                 msg = "加载图层成功";
 

@@ -41,7 +41,7 @@ namespace BaseGeoDataOnline.BLL
     public static class MapLoadPolicy
     {
         /// <summary>
-        /// MaxFeatureVertices mirrors the 20000 per-feature check in Add; MaxBytes is 8 MB.
+        /// MaxFeatureVertices is the per-feature vertex limit; MaxBytes is 8 MB.
         /// </summary>
         public const int MaxFeatures = 5000, MaxComplexFeatures = 2000, MaxVertices = 100000,
             MaxFeatureVertices = 20000, MaxBytes = 8388608;
@@ -79,7 +79,7 @@ namespace BaseGeoDataOnline.BLL
                     // large class neither freezes nor runs unbounded.
                     if (ids.Count % 500 == 0)
                     {
-                        if (clock.Elapsed.TotalSeconds > 8)
+                        if (clock.Elapsed.TotalSeconds > MapLoadPolicy.MaxSeconds)
                             throw new InvalidOperationException("记录索引读取超时，请缩小图层范围。");
                         await Task.Yield();
                     }
@@ -117,7 +117,7 @@ namespace BaseGeoDataOnline.BLL
                     // throws.
                     try { feature = fc.GetFeature(oid); Add(output, features, feature, field, true, existing, source); }
                     finally { if (feature != null && Marshal.IsComObject(feature)) Marshal.ReleaseComObject(feature); }
-                    if (clock.Elapsed.TotalSeconds > 8)
+                    if (clock.Elapsed.TotalSeconds > MapLoadPolicy.MaxSeconds)
                         throw new InvalidOperationException("本页图形过于复杂，请简化后重试。");
                     // Counts recorded rows, which includes features with empty geometry.
                     if (output.Records.Count % 25 == 0) await Task.Yield();
@@ -201,7 +201,7 @@ namespace BaseGeoDataOnline.BLL
                 {
                     try { Add(output, features, feature, nameIndex, record, existing, labelSource); }
                     finally { if (feature != null && Marshal.IsComObject(feature)) Marshal.ReleaseComObject(feature); }
-                    if (clock.Elapsed.TotalSeconds > 8)
+                    if (clock.Elapsed.TotalSeconds > MapLoadPolicy.MaxSeconds)
                         throw new InvalidOperationException("几何处理超过 8 秒。请简化复杂几何或缩小加载范围后重试。");
                     if (output.Cost.Features % 25 == 0) await Task.Yield();
                 }
@@ -239,7 +239,7 @@ namespace BaseGeoDataOnline.BLL
                     if (!sources.TryGetValue(key, out source)) { source = Describe(fc, false, null); sources.Add(key, source); output.LabelLayers.Add(source.Layer); }
                     Add(output, features, feature, -1, false, existing, source); }
                 finally { if (fc != null && Marshal.IsComObject(fc)) Marshal.ReleaseComObject(fc); if (feature != null && Marshal.IsComObject(feature)) Marshal.ReleaseComObject(feature); }
-                if (clock.Elapsed.TotalSeconds > 8) throw new InvalidOperationException("几何处理超过 8 秒，请减少选择后重试。");
+                if (clock.Elapsed.TotalSeconds > MapLoadPolicy.MaxSeconds) throw new InvalidOperationException("几何处理超过 8 秒，请减少选择后重试。");
                 if (output.Cost.Features % 25 == 0) await Task.Yield();
             }
             Finish(output, features, existing);
@@ -259,7 +259,7 @@ namespace BaseGeoDataOnline.BLL
                 // Geometries without a point collection, such as single points, count as one
                 // vertex.
                 int vertices = points == null ? 1 : points.PointCount;
-                if (vertices > 20000) throw new InvalidOperationException("单个要素超过 2 万个顶点，请简化几何后加载。");
+                if (vertices > MapLoadPolicy.MaxFeatureVertices) throw new InvalidOperationException("单个要素超过 2 万个顶点，请简化几何后加载。");
                 output.Cost.Features++; output.Cost.Vertices += vertices;
                 if (geometry.GeometryType != esriGeometryType.esriGeometryPoint) output.Cost.ComplexFeatures++;
                 // Validated before JSON conversion so an over-budget load stops before any further

@@ -188,7 +188,7 @@ namespace BaseGeoDataOnline.BLL
                     return;
                 }
                 if (coordinates == null ||
-                    coordinates.Count > 20000 ||
+                    coordinates.Count > MapLoadPolicy.MaxFeatureVertices ||
                     (type != "point" && type != "polyline" && type != "polygon"))
                 {
                     AcknowledgeRejected(id);

@@ -184,7 +184,7 @@ public static IGeometry BuildGeometry(string type, string json, ISpatialReferenc
     var raw=JArray.Parse(json);
     int minimum=type=="point" ? 1 : type=="polyline" ? 2 : 3;
     if(raw.Count<minimum) throw new InvalidOperationException("绘制顶点不足。");
-    if(raw.Count>20000) throw new InvalidOperationException("单个要素不能超过 2 万个顶点。");
+    if(raw.Count>MapLoadPolicy.MaxFeatureVertices) throw new InvalidOperationException("单个要素不能超过 2 万个顶点。");
     IGeometry result=type=="point" ? (IGeometry)new PointClass() : type=="polyline" ? (IGeometry)new PolylineClass() : new PolygonClass();
     result.SpatialReference=spatialReference;
     var points=new List<GeoJSON.Net.Geometry.Position>();
@@ -196,8 +196,8 @@ public static IGeometry BuildGeometry(string type, string json, ISpatialReferenc
                 if(double.IsNaN(lng)||double.IsNaN(lat)||
                    double.IsInfinity(lng)||double.IsInfinity(lat)||
                    lng<-180||lng>180||lat<-90||lat>90) throw new InvalidOperationException("无效的绘制坐标。");
-                var projected=TransProjectHelper2.GeographicToProjected(
-                    wgs84,spatialReference,TransProjectHelper2.Bd09_To_Wgs84(
+                var projected=TransProjectHelper.GeographicToProjected(
+                    wgs84,spatialReference,TransProjectHelper.Bd09_To_Wgs84(
                         new GeoJSON.Net.Geometry.Position(lat,lng)));
                 // A point takes the first valid coordinate and ignores the rest.
                 if(type=="point") { ((IPoint)result).PutCoords(projected.Longitude,projected.Latitude); break; }

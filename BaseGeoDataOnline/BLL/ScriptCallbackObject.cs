@@ -58,7 +58,7 @@ namespace BaseGeoDataOnline.BLL
                 if (!new WriteFieldValue { dtos = values, poiDto = poi, Validate = rows => RecordRepository.ValidateFields(Params.featurePath, rows) }.ShowDialog().GetValueOrDefault()) { Params.Workspace.Status = "已取消写入"; return; }
                 // The geometry is sent in the same JSON form the drawing path uses, a one-element
                 // array of coordinate pairs.
-                int id = RecordRepository.SaveGeometry(Params.featurePath, null, "point", Newtonsoft.Json.JsonConvert.SerializeObject(new[] { new d<double, double>(poi.x坐标, poi.y坐标) }), values);
+                int id = RecordRepository.SaveGeometry(Params.featurePath, null, "point", Newtonsoft.Json.JsonConvert.SerializeObject(new[] { new LngLat<double, double>(poi.x坐标, poi.y坐标) }), values);
                 Params.Workspace.Status = "已写入：" + poi.名称; Params.RequestRecordRefresh(id);
             }
             catch (Exception ex) { Params.Workspace.Status = ex.Message; DialogChrome.Notify(ex.Message, "写入未完成"); }
@@ -87,8 +87,8 @@ namespace BaseGeoDataOnline.BLL
             if (requestId != Params.Workspace.ActiveSearchId) return;
             try {
                 var results = BatchSearchService.ParseMatches(json, false);
-                // Numbering assumes ten results per page: page 3, item 0 gets "21".
-                for (int i = 0; i < results.Count; i++) results[i].序号 = ((page - 1) * 10 + i + 1).ToString();
+                // Numbering assumes SearchPageSize results per page: page 3, item 0 gets "21".
+                for (int i = 0; i < results.Count; i++) results[i].序号 = ((page - 1) * WorkspaceViewModel.SearchPageSize + i + 1).ToString();
                 Params.Workspace.PublishResults(results, false, "地点搜索 · " + keyword, total, page, pages);
                 Params.Workspace.Status = total == 0 ? "未找到相关地点" : "共 " + total + " 个地点 · 本页 " + results.Count + " 个";
             }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using ESRI.ArcGIS.Geodatabase;
-using BaseGeoDataOnline.BLL;
 using BaseGeoDataOnline.DTO;
 using BaseGeoDataOnline.Helper;
 using BaseGeoDataOnline.UI;
@@ -16,9 +15,9 @@ namespace BaseGeoDataOnline.BLL
         {
             // Only located results are exported; unmatched rows are counted so the user can
             // confirm skipping them.
-            var geocoderResults = results.Where(r => r.HasLocation).ToList();
-            if (geocoderResults.Count == 0) { DialogChrome.Notify("当前没有可导出的匹配地点。", "导出搜索结果"); return; }
-            if (geocoderResults.Count < results.Count && !DialogChrome.Confirm("未匹配的地址没有可用坐标，将跳过这些地址。继续导出 " + geocoderResults.Count + " 个地点？", "导出搜索结果")) return;
+            var locatedResults = results.Where(r => r.HasLocation).ToList();
+            if (locatedResults.Count == 0) { DialogChrome.Notify("当前没有可导出的匹配地点。", "导出搜索结果"); return; }
+            if (locatedResults.Count < results.Count && !DialogChrome.Confirm("未匹配的地址没有可用坐标，将跳过这些地址。继续导出 " + locatedResults.Count + " 个地点？", "导出搜索结果")) return;
             string fcPath;
             if (!ControlHelper.ChooseFCSaveLocation(DialogChrome.OwnerHandle().ToInt32(), "要素类", "保存搜索结果", "搜索结果", out fcPath)) return;
             string msg;
@@ -46,10 +45,10 @@ namespace BaseGeoDataOnline.BLL
                 // The flag is set only after the edit session starts, so the finally block never
                 // ends a session that was never opened.
                 IxriNex.WorkSpace.StartEdit(fcPath); editing = true;
-                foreach (var result in geocoderResults)
+                foreach (var result in locatedResults)
                 {
                     var record = new List<FieldAndValueDto> { new FieldAndValueDto { 序号 = fc.FindField("原始地址"), 字段值 = result.原始地址 ?? "" }, new FieldAndValueDto { 序号 = fc.FindField("名称"), 字段值 = result.名称 ?? "" }, new FieldAndValueDto { 序号 = fc.FindField("地址"), 字段值 = result.地址 ?? "" }, new FieldAndValueDto { 序号 = fc.FindField("x坐标"), 字段值 = result.x坐标 }, new FieldAndValueDto { 序号 = fc.FindField("y坐标"), 字段值 = result.y坐标 } };
-                    var wgs84 = Helper.TransProjectHelper2.Bd09_To_Wgs84(new GeoJSON.Net.Geometry.Position(result.y坐标, result.x坐标));
+                    var wgs84 = Helper.TransProjectHelper.Bd09_To_Wgs84(new GeoJSON.Net.Geometry.Position(result.y坐标, result.x坐标));
                     ESRI.ArcGIS.Geodatabase.IFeature feature;
                     if (!GeoWorkBLL.AddPointFeature(fc, record, wgs84.Longitude, wgs84.Latitude, out msg, out feature)) throw new InvalidOperationException(msg);
                     if (feature != null && System.Runtime.InteropServices.Marshal.IsComObject(feature)) System.Runtime.InteropServices.Marshal.ReleaseComObject(feature);
@@ -59,7 +58,7 @@ namespace BaseGeoDataOnline.BLL
                 bool saved = IxriNex.WorkSpace.EndEdit(fcPath, out msg, true);
                 editing = false;
                 if (!saved) throw new InvalidOperationException(msg);
-                if (DialogChrome.Confirm("已导出 " + geocoderResults.Count + " 个地点。是否加入 ArcMap？", "导出搜索结果")) if (!MapControlBLL.AddMapLayer(fc, out msg)) throw new InvalidOperationException(msg);
+                if (DialogChrome.Confirm("已导出 " + locatedResults.Count + " 个地点。是否加入 ArcMap？", "导出搜索结果")) if (!MapControlBLL.AddMapLayer(fc, out msg)) throw new InvalidOperationException(msg);
             }
             finally { if (editing) { IxriNex.WorkSpace.EndEdit(fcPath, out msg, false); } if (fc != null && System.Runtime.InteropServices.Marshal.IsComObject(fc)) System.Runtime.InteropServices.Marshal.ReleaseComObject(fc); }
         }

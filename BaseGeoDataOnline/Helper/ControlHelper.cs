@@ -46,9 +46,9 @@ namespace BaseGeoDataOnline.Helper
         /// <summary>
         /// 选择要素类
         /// </summary>
-        /// <param name="lj">要素类路径(out)</param>
+        /// <param name="path">要素类路径(out)</param>
         /// <returns>是否选中</returns>
-        public static bool SelectTableOrFC(int hwnd, string title, out string lj, string type = "要素类或表")
+        public static bool SelectTableOrFC(int hwnd, string title, out string path, string type = "要素类或表")
         {
             GxDialogClass pGXDialog = new GxDialogClass();
 
@@ -69,12 +69,12 @@ namespace BaseGeoDataOnline.Helper
                 IGxObject pData = pEnumGxObjet.Next();
                 while (pData != null)
                 {
-                    lj = pData.FullName;
+                    path = pData.FullName;
                     pData = pEnumGxObjet.Next();
                     return true;
                 }
             }
-            lj = "";
+            path = "";
             return false;
         }
 
@@ -101,10 +101,10 @@ namespace BaseGeoDataOnline.Helper
                 else return false;
             }
 
-            if (!ChooseFCSaveLocation(0, "要素类", "记录要素类保存位置", "", out string lj))
+            if (!ChooseFCSaveLocation(0, "要素类", "记录要素类保存位置", "", out string path))
                 return false;
             var spatialReference = GeoWorkBLL.CreatSpatialReference(4490);
-            var pFeatureClass = GeoWorkBLL.CreatFeatureClass(lj, spatialReference, geoType, out string msg);
+            var pFeatureClass = GeoWorkBLL.CreatFeatureClass(path, spatialReference, geoType, out string msg);
             if (pFeatureClass is null)
             {
                 MessageBox.Show(msg);
@@ -119,7 +119,7 @@ namespace BaseGeoDataOnline.Helper
             }
             if (pFeatureClass != null && Marshal.IsComObject(pFeatureClass)) Marshal.ReleaseComObject(pFeatureClass);
 
-            Params.featurePath = lj;
+            Params.featurePath = path;
             Params.fieldName = "名称";
             MessageBox.Show("已创建记录要素类！");
             return true;
@@ -165,11 +165,11 @@ namespace BaseGeoDataOnline.Helper
         /// <param name="hwnd">窗口句柄</param>
         /// <param name="type">要素类、表，其余为要素类或表</param>
         /// <param name="title">标题</param>
-        /// <param name="lj">路径</param>
+        /// <param name="path">路径</param>
         /// <returns>是否选中</returns>
-        public static bool ChooseFCSaveLocation(int hwnd, string type, string title, string defaultSaveName, out string lj)
+        public static bool ChooseFCSaveLocation(int hwnd, string type, string title, string defaultSaveName, out string path)
         {
-            lj = null;
+            path = null;
             try
             {
                 IGxDialog pXstudiosaveDialog = new GxDialogClass();
@@ -193,11 +193,11 @@ namespace BaseGeoDataOnline.Helper
                 if (pXstudiosaveDialog.DoModalSave(hwnd))
                 {
                     string location = pXstudiosaveDialog.FinalLocation.FullName;
-                    string tm = System.IO.Path.GetExtension(location);
+                    string extension = System.IO.Path.GetExtension(location);
                     // Compared in lower case, so "X.GDB" also counts as a geodatabase.
-                    if (tm.ToLower() == ".gdb" || tm.ToLower() == ".mdb")
+                    if (extension.ToLower() == ".gdb" || extension.ToLower() == ".mdb")
                     {
-                        lj = location + "\\" + pXstudiosaveDialog.Name;
+                        path = location + "\\" + pXstudiosaveDialog.Name;
                     }
                     else
                     {
@@ -205,22 +205,22 @@ namespace BaseGeoDataOnline.Helper
                         {
                             if (!pXstudiosaveDialog.Name.EndsWith(".shp"))
                             {
-                                lj = location + "\\" + pXstudiosaveDialog.Name + ".shp";
+                                path = location + "\\" + pXstudiosaveDialog.Name + ".shp";
                             }
                             else
                             {
-                                lj = location + "\\" + pXstudiosaveDialog.Name;
+                                path = location + "\\" + pXstudiosaveDialog.Name;
                             }
                         }
                         else if (type == "表")
                         {
                             if (!pXstudiosaveDialog.Name.EndsWith(".dbf"))
                             {
-                                lj = location + "\\" + pXstudiosaveDialog.Name + ".dbf";
+                                path = location + "\\" + pXstudiosaveDialog.Name + ".dbf";
                             }
                             else
                             {
-                                lj = location + "\\" + pXstudiosaveDialog.Name;
+                                path = location + "\\" + pXstudiosaveDialog.Name;
                             }
 
                         }

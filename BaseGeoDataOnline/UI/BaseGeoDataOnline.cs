@@ -1,4 +1,3 @@
-using BaseGeoDataOnline;
 using BaseGeoDataOnline.DTO;
 using System;
 using System.Collections.Generic;
@@ -203,7 +202,7 @@ namespace BaseGeoDataOnline.UI
         /// Record pages hold 100 rows and the count rounds up, so 250 records give 3 pages and 0
         /// records give 0 pages.
         /// </summary>
-        public int RecordPageCount => (_totalRecords + 99) / 100;
+        public int RecordPageCount => (_totalRecords + BLL.MapDataLoader.RecordPageSize - 1) / BLL.MapDataLoader.RecordPageSize;
         public string RecordPageText => RecordPageCount == 0 ? "0 条记录" : _recordPage + " / " + RecordPageCount + " 页";
         public bool CanPreviousRecordPage => CanEdit && RecordPage > 1;
         public bool CanNextRecordPage => CanEdit && RecordPage < RecordPageCount;

@@ -20,9 +20,9 @@ public class RecordTests
         using (var t = new TempDir())
         {
             // The search-result path sends its point as the panel's lng/lat pairs.
-            string pairs = Newtonsoft.Json.JsonConvert.SerializeObject(new[] { new BaseGeoDataOnline.PUBLIC.d<double, double>(116.41, 39.92), new BaseGeoDataOnline.PUBLIC.d<double, double>(0, 0) });
+            string pairs = Newtonsoft.Json.JsonConvert.SerializeObject(new[] { new BaseGeoDataOnline.PUBLIC.LngLat<double, double>(116.41, 39.92), new BaseGeoDataOnline.PUBLIC.LngLat<double, double>(0, 0) });
             var point = (IPoint)RecordRepository.BuildGeometry("point", pairs, Gcs(4326));
-            var wgs = TransProjectHelper2.Bd09_To_Wgs84(new GeoJSON.Net.Geometry.Position(39.92, 116.41));
+            var wgs = TransProjectHelper.Bd09_To_Wgs84(new GeoJSON.Net.Geometry.Position(39.92, 116.41));
             Assert.Equal((wgs.Longitude, wgs.Latitude), (point.X, point.Y));
             Assert.Equal(4326, point.SpatialReference.FactoryCode);
 

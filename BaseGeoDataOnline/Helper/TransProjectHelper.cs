@@ -8,7 +8,7 @@ namespace BaseGeoDataOnline.Helper
     /// Coordinate conversions between the layer's system, WGS84 and Baidu's BD-09 (through GCJ-02,
     /// with the published conversion formulas). Positions are latitude first, as GeoJSON.Net's are.
     /// </summary>
-    public static class TransProjectHelper2
+    public static class TransProjectHelper
     {
         private const double XPi = Math.PI * 3000.0 / 180.0;
         private const double A = 6378245.0;

@@ -3,9 +3,9 @@ namespace BaseGeoDataOnline.PUBLIC
     /// <summary>
     /// A longitude/latitude pair, serialised as {"lng": …, "lat": …} as the map page sends vertices.
     /// </summary>
-    public class d<T1, T2>
+    public class LngLat<T1, T2>
     {
-        public d(T1 lng, T2 lat)
+        public LngLat(T1 lng, T2 lat)
         {
             this.lng = lng;
             this.lat = lat;
