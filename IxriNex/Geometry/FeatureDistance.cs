@@ -50,7 +50,7 @@ namespace IxriNex.Geometry
             // -1 marks that no feature has been hit yet.
             int minOID = -1;
 
-            // Each pass searches the whole buffer of radius radius around the point (radius + 100
+            // Each pass searches the whole buffer of the radius around the point (radius + 100
             // only bounds Buff's retries when buffering fails). radius runs 0, 10, 20, 40, 80, so
             // every feature nearer than the radius is hit. The loop stops at the first pass that
             // returns any feature, and the minimum is taken over that pass's hits.
